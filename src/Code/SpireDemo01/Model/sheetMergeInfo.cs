@@ -1,0 +1,8 @@
+namespace SpireDemo01.Model
+{
+    internal class sheetMergeInfo
+    {
+        public string sheetName { get; set; }
+        public string mergeInfo { get; set; }
+    }
+}

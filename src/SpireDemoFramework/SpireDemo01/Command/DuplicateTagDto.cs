@@ -1,0 +1,9 @@
+namespace SpireDemo01.Model
+{
+    public class DuplicateTagDto
+    {
+        public string tagname { get; set; }
+
+        public int operationType { get; set; }
+    }
+}
