@@ -1,4 +1,5 @@
 using Newtonsoft.Json;
+using System.IO.Compression;
 using Spire.Xls;
 using Spire.Xls.Collections;
 using Spire.Xls.Core.Spreadsheet;
@@ -185,6 +186,18 @@ namespace SpireDemo01
                 }
             }
             return maxCount;
+        }
+
+        internal static void ExtarctExcel(string _file, string RootPath)
+        {
+            if (Directory.Exists(RootPath))
+            {
+                //清空目录下原有文件
+                var dirInfo = new DirectoryInfo(RootPath);
+                dirInfo.Delete(true);
+            }
+
+            ZipFile.ExtractToDirectory(_file, RootPath);
         }
     }
 }

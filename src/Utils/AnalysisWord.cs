@@ -100,7 +100,7 @@ public static class AnalysisWord
             try
             {
                 var judgeFile = Path.Join(savePath, "judge");
-                ExtarctExcel(judgeDoc, judgeFile);
+                ExcelUtils.ExtarctExcel(judgeDoc, judgeFile);
                 var videoPath = Path.Join(judgeFile, "word", "media"); //media目录下是视频文件的话，读取下面的视频文件进行验证
 
                 if (Directory.Exists(videoPath))
@@ -250,18 +250,6 @@ public static class AnalysisWord
             else
                 Console.Write(e.Message);
         }
-    }
-
-    private static void ExtarctExcel(string _file, string RootPath)
-    {
-        if (Directory.Exists(RootPath))
-        {
-            //清空目录下原有文件
-            var dirInfo = new DirectoryInfo(RootPath);
-            dirInfo.Delete(true);
-        }
-
-        ZipFile.ExtractToDirectory(_file, RootPath);
     }
 
     private static void RemoveLinks(DocumentObject? obj, Document document)

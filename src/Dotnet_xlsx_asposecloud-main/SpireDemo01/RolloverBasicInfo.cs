@@ -47,5 +47,7 @@ namespace SpireDemo01
         public string irdnumber { get; set; }
 
         public string fsTaxonomyType { get; set; }
+
+        public string isFsExcel { get; set; }
     }
 }

@@ -287,7 +287,7 @@ namespace SpireDemo01.Utils
             for (int i = 0, sheetindex = 0; i < workbook.Worksheets.Count; i++)
             {
                 Worksheet sheet = workbook.Worksheets[i];
-                if (sheetindex == workbook.Worksheets.Count - 1)
+                if (sheet.Name == "Evaluation Warning")
                 {
                     return;
                 }
