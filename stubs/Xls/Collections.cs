@@ -1,6 +1,7 @@
 // Stands in for Spire.Xls, which no registry serves: only the members SpireDemo01 calls, handing on to NPOI.
 using System.Collections;
 using NPOI.SS.UserModel;
+using NPOI.XSSF.UserModel;
 
 namespace Spire.Xls.Collections
 {
@@ -84,6 +85,10 @@ namespace Spire.Xls
         {
             IHyperlink link = sheet.GetHyperlinkList()[index];
             sheet.GetRow(link.FirstRow).GetCell(link.FirstColumn).RemoveHyperlink();
+            if (Count == 0 && sheet is XSSFSheet xssf)
+            {
+                xssf.GetCTWorksheet().hyperlinks = null; // an empty list is not valid in the file
+            }
         }
     }
 

@@ -12,6 +12,7 @@ namespace Spire.Xls
         internal readonly Workbook Workbook;
         internal readonly ISheet Sheet;
         private int lastRow = -1, lastColumn;
+        private CellRange[] rows, columns;
 
         internal Worksheet(Workbook workbook, ISheet sheet)
         {
@@ -48,9 +49,23 @@ namespace Spire.Xls
             }
         }
 
-        public CellRange[] Rows => Enumerable.Range(1, LastRow).Select(r => new CellRange(this, r, 1, r, LastColumn)).ToArray();
+        public CellRange[] Rows
+        {
+            get
+            {
+                FindUsedRange();
+                return rows ??= Enumerable.Range(1, lastRow).Select(r => new CellRange(this, r, 1, r, lastColumn)).ToArray();
+            }
+        }
 
-        public CellRange[] Columns => Enumerable.Range(1, LastColumn).Select(c => new CellRange(this, 1, c, LastRow, c)).ToArray();
+        public CellRange[] Columns
+        {
+            get
+            {
+                FindUsedRange();
+                return columns ??= Enumerable.Range(1, lastColumn).Select(c => new CellRange(this, 1, c, lastRow, c)).ToArray();
+            }
+        }
 
         public CellRange this[int row, int column] => new CellRange(this, row, column, row, column);
 
@@ -81,14 +96,7 @@ namespace Spire.Xls
         public void DeleteRow(int index)
         {
             int row = index - 1;
-            for (int i = Sheet.NumMergedRegions - 1; i >= 0; i--)
-            {
-                CellRangeAddress region = Sheet.GetMergedRegion(i);
-                if (region.FirstRow == row && region.LastRow == row)
-                {
-                    Sheet.RemoveMergedRegion(i);
-                }
-            }
+            List<CellRangeAddress> regions = TakeMerges();
             IRow old = Sheet.GetRow(row);
             if (old != null)
             {
@@ -98,20 +106,14 @@ namespace Spire.Xls
             {
                 Sheet.ShiftRows(row + 1, Sheet.LastRowNum, -1);
             }
+            PutMerges(regions, row, int.MaxValue);
             Changed();
         }
 
         public void DeleteColumn(int index)
         {
             int column = index - 1;
-            for (int i = Sheet.NumMergedRegions - 1; i >= 0; i--)
-            {
-                CellRangeAddress region = Sheet.GetMergedRegion(i);
-                if (region.FirstColumn == column && region.LastColumn == column)
-                {
-                    Sheet.RemoveMergedRegion(i);
-                }
-            }
+            List<CellRangeAddress> regions = TakeMerges();
             for (int r = Sheet.FirstRowNum; r <= Sheet.LastRowNum; r++)
             {
                 ICell cell = Sheet.GetRow(r)?.GetCell(column);
@@ -129,6 +131,7 @@ namespace Spire.Xls
             {
                 ShiftCellsLeft(column + 1, last);
             }
+            PutMerges(regions, int.MaxValue, column);
             Changed();
         }
 
@@ -142,6 +145,31 @@ namespace Spire.Xls
             }
             var patriarch = ((HSSFSheet)Sheet).DrawingPatriarch as HSSFPatriarch;
             return patriarch == null ? new List<IPicture>() : patriarch.Children.OfType<IPicture>().ToList();
+        }
+
+        /// <summary>NPOI drops the merges of the cells it shifts back, so they are taken off before a delete.</summary>
+        private List<CellRangeAddress> TakeMerges()
+        {
+            List<CellRangeAddress> regions = Sheet.MergedRegions;
+            for (int i = Sheet.NumMergedRegions - 1; i >= 0; i--)
+            {
+                Sheet.RemoveMergedRegion(i);
+            }
+            return regions;
+        }
+
+        /// <summary>Puts the merges back, moved for the deleted row or column.</summary>
+        private void PutMerges(List<CellRangeAddress> regions, int row, int column)
+        {
+            foreach (CellRangeAddress region in regions)
+            {
+                var moved = new CellRangeAddress(region.FirstRow > row ? region.FirstRow - 1 : region.FirstRow, region.LastRow >= row ? region.LastRow - 1 : region.LastRow,
+                    region.FirstColumn > column ? region.FirstColumn - 1 : region.FirstColumn, region.LastColumn >= column ? region.LastColumn - 1 : region.LastColumn);
+                if (moved.LastRow >= moved.FirstRow && moved.LastColumn >= moved.FirstColumn && moved.NumberOfCells > 1)
+                {
+                    Sheet.AddMergedRegion(moved);
+                }
+            }
         }
 
         /// <summary>Moves the cells of columns first..last one column to the left (the old format has no column shift).</summary>
@@ -159,9 +187,10 @@ namespace Spire.Xls
                     }
                 }
             }
-            for (int c = first; c <= last; c++)
+            for (int c = first; c <= last + 1; c++)
             {
                 Sheet.SetColumnWidth(c - 1, Sheet.GetColumnWidth(c));
+                Sheet.SetColumnHidden(c - 1, Sheet.IsColumnHidden(c));
             }
         }
 
@@ -175,6 +204,7 @@ namespace Spire.Xls
             }
             lastRow = 0;
             lastColumn = 0;
+            rows = columns = null;
             for (int r = Sheet.FirstRowNum; r <= Sheet.LastRowNum; r++)
             {
                 IRow row = Sheet.GetRow(r);
