@@ -38,7 +38,7 @@ namespace SpireDemo01
                         AnaliseFsExcel.ConverToHtml(args);
                         break;
                     case "WordToHtml":
-                        //TEMP AnalysisWord.ConvertWordToHtml(args[1], args[2], args[1]);
+                        AnalysisWord.ConvertWordToHtml(args[1], args[2], args[1]);
                         break;
                 }
             }
