@@ -29,20 +29,20 @@ public class Document
     public Document(string fileName, FileFormat fileFormat)
     {
         var bytes = File.ReadAllBytes(fileName);
-        if (POIFSFileSystem.HasPOIFSHeader(bytes))
-        {
-            // An OLE2 file: a .docx encrypted with a password, or a binary .doc or another old Office file.
-            var encrypted = new POIFSFileSystem(new MemoryStream(bytes)).Root.HasEntry("EncryptionInfo");
-            throw new Exception(encrypted ? "The document is encrypted with a password." : Unsupported);
-        }
+        bool encrypted;
         try
         {
-            X = new XWPFDocument(new MemoryStream(bytes));
+            // A password-encrypted .docx is an OLE2 file holding EncryptionInfo; XWPF refuses other OLE2 files (.doc).
+            encrypted = POIFSFileSystem.HasPOIFSHeader(bytes)
+                && new POIFSFileSystem(new MemoryStream(bytes)).Root.HasEntry("EncryptionInfo");
+            X = encrypted ? null : new XWPFDocument(new MemoryStream(bytes));
         }
         catch (Exception)
         {
             throw new Exception(Unsupported);
         }
+        if (encrypted)
+            throw new Exception("The document is encrypted with a password.");
         // XWPF opens any Office package; a Word document's main part is wordprocessingml or ms-word.
         if (!X.GetPackagePart().ContentType.Contains("word"))
             throw new Exception(Unsupported);

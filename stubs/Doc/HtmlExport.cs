@@ -32,8 +32,8 @@ internal class HtmlExport
         if (!doc.HtmlExportOptions.ImageEmbedded)
             throw new NotSupportedException("Pictures are only exported embedded.");
         var css = Path.ChangeExtension(fileName, null) + "_styles.css";
-        File.WriteAllText(css, string.Concat((styles?.listOfStyles ?? []).Select(s =>
-            $"[class=\"{s.StyleId}\"] {{ {Css(s.GetCTStyle().rPr, s.GetCTStyle().pPr?.jc)} }}\n")));
+        var rules = (styles?.listOfStyles ?? []).Select(s => (s.StyleId, Css: Css(s.GetCTStyle().rPr, s.GetCTStyle().pPr?.jc)));
+        File.WriteAllLines(css, rules.Where(r => r.Css != null).Select(r => $"[class=\"{r.StyleId}\"] {{ {r.Css} }}"));
         html.Append("<html>\n<head>\n<meta http-equiv=\"Content-Type\" content=\"text/html; charset=utf-8\" />\n");
         html.Append($"<link href=\"{Path.GetFileName(css)}\" type=\"text/css\" rel=\"stylesheet\" />\n</head>\n<body>\n");
         for (var i = 0; i < doc.Sections.Count; i++)
