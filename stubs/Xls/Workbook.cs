@@ -37,6 +37,11 @@ namespace Spire.Xls
             {
                 throw new Exception("Invalid password.");
             }
+            catch (NotImplementedException)
+            {
+                // NPOI 2.7.2 cannot decrypt any .xls: it throws this when it meets the workbook's FilePass record.
+                throw new Exception("Invalid password.");
+            }
             this.fileName = fileName;
             styles.Clear();
             Worksheets = new WorksheetsCollection(this);
