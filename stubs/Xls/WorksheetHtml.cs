@@ -2,6 +2,7 @@
 using System.Text;
 using NPOI.HSSF.UserModel;
 using NPOI.HSSF.Util;
+using NPOI.OpenXmlFormats.Dml.Spreadsheet;
 using NPOI.SS.UserModel;
 using NPOI.SS.Util;
 using NPOI.XSSF.UserModel;
@@ -29,8 +30,10 @@ namespace Spire.Xls
             {
                 IClientAnchor a = picture.ClientAnchor;
                 int left = X(a.Col1, a.Dx1), top = Y(a.Row1, a.Dy1);
+                var oneCell = (picture as XSSFPicture)?.cellanchor as CT_OneCellAnchor; // no end cell, only a size
+                int width = oneCell == null ? X(a.Col2, a.Dx2) - left : (int)(oneCell.ext.cx / 9525), height = oneCell == null ? Y(a.Row2, a.Dy2) - top : (int)(oneCell.ext.cy / 9525);
                 string name = $"img{Index + 1}_{++n}";
-                css.Append($".{name} {{ position:absolute; margin-top:{top}px; margin-left:{left}px; width:{X(a.Col2, a.Dx2) - left}px; height:{Y(a.Row2, a.Dy2) - top}px; }}\r\n");
+                css.Append($".{name} {{ position:absolute; margin-top:{top}px; margin-left:{left}px; width:{width}px; height:{height}px; }}\r\n");
                 body.Append($"<img class=\"{name}\" src=\"data:{picture.PictureData.MimeType};base64,{Convert.ToBase64String(picture.PictureData.Data)}\">\r\n");
             }
 
