@@ -21,7 +21,7 @@ namespace Spire.Xls
         public void SaveToHtml(string fileName, HTMLOptions options)
         {
             int rows = LastRow, columns = LastColumn;
-            int[] widths = Enumerable.Range(0, columns).Select(c => (int)Math.Round(Sheet.GetColumnWidthInPixels(c))).ToArray();
+            int[] widths = Enumerable.Range(0, columns).Select(ColumnWidth).ToArray();
             int[] heights = Enumerable.Range(0, rows).Select(RowHeight).ToArray();
             var css = new StringBuilder("table { border-collapse:collapse; }\r\n");
             var body = new StringBuilder();
@@ -82,9 +82,11 @@ namespace Spire.Xls
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(fileName)));
             File.WriteAllText(fileName, html, new UTF8Encoding(true));
 
-            int X(int column, int dx) => widths.Take(column).Sum() + (int)Math.Round(Sheet is XSSFSheet ? dx / 9525.0 : dx / 1024.0 * Sheet.GetColumnWidthInPixels(column));
-            int Y(int row, int dy) => Enumerable.Range(0, row).Sum(r => r < rows ? heights[r] : RowHeight(r)) + (int)Math.Round(Sheet is XSSFSheet ? dy / 9525.0 : dy / 256.0 * RowHeight(row));
+            int X(int column, int dx) => Enumerable.Range(0, column).Sum(ColumnWidth) + (int)Math.Round(Sheet is XSSFSheet ? dx / 9525.0 : dx / 1024.0 * ColumnWidth(column));
+            int Y(int row, int dy) => Enumerable.Range(0, row).Sum(RowHeight) + (int)Math.Round(Sheet is XSSFSheet ? dy / 9525.0 : dy / 256.0 * RowHeight(row));
         }
+
+        private int ColumnWidth(int column) => (int)Math.Round(Sheet.GetColumnWidthInPixels(column));
 
         private int RowHeight(int row) => (int)Math.Round((Sheet.GetRow(row)?.HeightInPoints ?? Sheet.DefaultRowHeightInPoints) * 96 / 72);
 
