@@ -486,12 +486,12 @@ namespace SpireDemo01.Utils
                     if (item.PeriodType == "duration")
                     {
                         item.periodInfo = start.ToString("yyyy/MM/dd") + " - " + end.ToString("yyyy/MM/dd");
-                        sw.WriteLine($"<xbrli:context id=\"{item.ContentID}\"><xbrli:entity><xbrli:identifier scheme=\"http://www.ird.gov.hk\">{essential}</xbrli:identifier></xbrli:entity><xbrli:period><xbrli:startDate>{start.ToString(format)}</xbrli:startDate><xbrli:endDate>{end.ToString(format)}</xbrli:endDate></xbrli:period></xbrli:context>");
+                        sw.WriteLine($"<xbrli:context id=\"{item.ContentID}\"><xbrli:entity><xbrli:identifier scheme=\"http://www.ird.gov.hk\">{essential.tc_IRDFileNumber}</xbrli:identifier></xbrli:entity><xbrli:period><xbrli:startDate>{start.ToString(format)}</xbrli:startDate><xbrli:endDate>{end.ToString(format)}</xbrli:endDate></xbrli:period></xbrli:context>");
                     }
                     else
                     {
                         item.periodInfo = end.ToString("yyyy/MM/dd");
-                        sw.WriteLine($"<xbrli:context id=\"{item.ContentID}\"><xbrli:entity><xbrli:identifier scheme=\"http://www.ird.gov.hk\">{essential}</xbrli:identifier></xbrli:entity><xbrli:period><xbrli:instant>{end.ToString(format)}</xbrli:instant></xbrli:period></xbrli:context>");
+                        sw.WriteLine($"<xbrli:context id=\"{item.ContentID}\"><xbrli:entity><xbrli:identifier scheme=\"http://www.ird.gov.hk\">{essential.tc_IRDFileNumber}</xbrli:identifier></xbrli:entity><xbrli:period><xbrli:instant>{end.ToString(format)}</xbrli:instant></xbrli:period></xbrli:context>");
                     }
                 }
 
@@ -527,7 +527,7 @@ namespace SpireDemo01.Utils
                                 if (startDateTemp != start)
                                 {
                                     item.tempContentID = tempContentID;
-                                    sw.WriteLine($"<xbrli:context id=\"{tempContentID}\"><xbrli:entity><xbrli:identifier scheme=\"http://www.ird.gov.hk\">{essential}</xbrli:identifier></xbrli:entity><xbrli:period><xbrli:startDate>{startDateTemp.ToString(format)}</xbrli:startDate><xbrli:endDate>{endDateTemp.ToString(format)}</xbrli:endDate></xbrli:period></xbrli:context>");
+                                    sw.WriteLine($"<xbrli:context id=\"{tempContentID}\"><xbrli:entity><xbrli:identifier scheme=\"http://www.ird.gov.hk\">{essential.tc_IRDFileNumber}</xbrli:identifier></xbrli:entity><xbrli:period><xbrli:startDate>{startDateTemp.ToString(format)}</xbrli:startDate><xbrli:endDate>{endDateTemp.ToString(format)}</xbrli:endDate></xbrli:period></xbrli:context>");
                                 }
                             }
                             else
@@ -536,7 +536,7 @@ namespace SpireDemo01.Utils
                                 if (startDateTemp != end)
                                 {
                                     item.tempContentID = tempContentID;
-                                    sw.WriteLine($"<xbrli:context id=\"{tempContentID}\"><xbrli:entity><xbrli:identifier scheme=\"http://www.ird.gov.hk\">{essential}</xbrli:identifier></xbrli:entity><xbrli:period><xbrli:instant>{startDateTemp.ToString(format)}</xbrli:instant></xbrli:period></xbrli:context>");
+                                    sw.WriteLine($"<xbrli:context id=\"{tempContentID}\"><xbrli:entity><xbrli:identifier scheme=\"http://www.ird.gov.hk\">{essential.tc_IRDFileNumber}</xbrli:identifier></xbrli:entity><xbrli:period><xbrli:instant>{startDateTemp.ToString(format)}</xbrli:instant></xbrli:period></xbrli:context>");
                                 }
 
                             }

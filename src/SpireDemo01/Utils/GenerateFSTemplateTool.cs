@@ -65,9 +65,9 @@ namespace SpireDemo01.Utils
             {
                 manualTagStr = File.ReadAllText(manualTagFile);
             }
-            if (File.Exists(manualTagFile))
+            if (File.Exists(manualTagTempFile))
             {
-                manualTagStr = File.ReadAllText(manualTagFile);
+                manualTagStr = File.ReadAllText(manualTagTempFile);
             }
             string duplicateTagStr = File.ReadAllText(duplicateTagPath);
             string allTaxonomyValueStr = File.ReadAllText(allTaxonomyValuePath);
