@@ -6,6 +6,25 @@ namespace SpireDemo01
     {
         static void Main(string[] args)
         {
+            var dic = new Dictionary<string, string>
+            {
+                { "stringItemType", "nonNumeric" },
+                { "textBlockItemType", "nonNumeric" },
+                { "dateItemType", "nonNumeric" },
+                { "booleanItemType", "nonNumeric" },
+                { "durationItemType", "nonNumeric" },
+                { "domainItemType", "nonNumeric" },
+                { "companyTypeItemType", "nonNumeric" },
+                { "trueOrFalseItemType", "nonNumeric" },
+                { "PreferredLanguageForFutureCorrespondenceItemType", "nonNumeric" },
+                { "monetaryItemType", "nonFraction" },
+                { "decimalItemType", "nonFraction" },
+                { "pureItemType", "nonFraction" },
+                { "sharesItemType", "nonFraction" },
+                { "perShareItemType", "nonFraction" },
+                { "percentItemType", "nonFraction" },
+                { "areaItemType", "nonFraction" },
+            };
             try
             {
                 switch (args[0])
@@ -39,6 +58,18 @@ namespace SpireDemo01
                         break;
                     case "WordToHtml":
                         AnalysisWord.ConvertWordToHtml(args[1], args[2], args[1]);
+                        break;
+                    case "TC":
+                        GenerateTCTaggingTool.ConvertToXHtml(args, dic, args[2], args[8], args[5], args[7], AppContext.BaseDirectory, args[9]);
+                        break;
+                    case "FSTemplate":
+                        GenerateFSTemplateTool.ConvertToXHtml(args, dic, args[2], args[8], args[5], args[7], AppContext.BaseDirectory, args[9]);
+                        break;
+                    case "FSExcelTagging":
+                        GenerateFSExcelTaggingTool.ConvertTaggingToolFsToXHtml(args, dic, args[2], args[8], args[5], args[7], AppContext.BaseDirectory, args[9]);
+                        break;
+                    case "FSTagging":
+                        GenerateFSTaggingTool.ConvertTaggingToolFsToXHtml(args, dic, args[2], args[8], args[5], args[7], AppContext.BaseDirectory, args[9]);
                         break;
                 }
             }
