@@ -57,7 +57,7 @@ namespace SpireDemo01
                         AnaliseFsExcel.ConverToHtml(args);
                         break;
                     case "WordToHtml":
-                        AnalysisWord.ConvertWordToHtml(args[1], args[2], args[1]);
+                        //TEMP AnalysisWord.ConvertWordToHtml(args[1], args[2], args[1]);
                         break;
                     case "TC":
                         GenerateTCTaggingTool.ConvertToXHtml(args, dic, args[2], args[8], args[5], args[7], AppContext.BaseDirectory, args[9]);
