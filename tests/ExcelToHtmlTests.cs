@@ -39,15 +39,7 @@ namespace SpireDemo01.Tests
             drawing.CreatePicture(drawing.CreateAnchor(0, 0, 0, 0, 1, 1, 2, 3), sheet.Workbook.AddPicture(data, type));
         }
 
-        private static string Save(IWorkbook wb, string folder, string name)
-        {
-            string path = Path.Combine(folder, name);
-            using (var file = File.Create(path))
-            {
-                wb.Write(file);
-            }
-            return path;
-        }
+        private static string Save(IWorkbook wb, string folder, string name) => TestHelpers.Save(wb, folder, name);
 
         private static string[] Tables(string html) => Regex.Matches(html, "<table.*?</table>", RegexOptions.Singleline).Select(m => m.Value).ToArray();
 

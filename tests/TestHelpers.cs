@@ -26,6 +26,17 @@ namespace SpireDemo01.Tests
             return sw.ToString();
         }
 
+        /// <summary>Writes the workbook to folder/name and returns its path.</summary>
+        public static string Save(NPOI.SS.UserModel.IWorkbook wb, string folder, string name)
+        {
+            string path = Path.Combine(folder, name);
+            using (var file = File.Create(path))
+            {
+                wb.Write(file);
+            }
+            return path;
+        }
+
         /// <summary>A new empty folder under the system temp folder.</summary>
         public static string NewFolder()
         {
