@@ -79,9 +79,10 @@ namespace Spire.Xls
             cell.CellStyle = style;
         }
 
-        internal IFont CopyFont(IFont font, System.Drawing.Color color)
+        /// <summary>A new font of the book, as the given one but for its colour.</summary>
+        internal static IFont CopyFont(IWorkbook book, IFont font)
         {
-            IFont copy = Book.CreateFont();
+            IFont copy = book.CreateFont();
             copy.FontName = font.FontName;
             copy.FontHeight = font.FontHeight;
             copy.IsBold = font.IsBold;
@@ -89,6 +90,12 @@ namespace Spire.Xls
             copy.IsStrikeout = font.IsStrikeout;
             copy.Underline = font.Underline;
             copy.TypeOffset = font.TypeOffset;
+            return copy;
+        }
+
+        internal IFont CopyFont(IFont font, System.Drawing.Color color)
+        {
+            IFont copy = CopyFont(Book, font);
             if (copy is XSSFFont xssfFont)
             {
                 xssfFont.SetColor(new XSSFColor(new byte[] { color.R, color.G, color.B }));

@@ -263,13 +263,7 @@ namespace Spire.Xls
                 style.FillPattern = s.FillPattern;
             }
             var font = (HSSFFont)s.GetFont(xls);
-            var copy = (XSSFFont)xlsx.CreateFont();
-            copy.FontName = font.FontName;
-            copy.FontHeight = font.FontHeight;
-            copy.IsBold = font.IsBold;
-            copy.IsItalic = font.IsItalic;
-            copy.IsStrikeout = font.IsStrikeout;
-            copy.Underline = font.Underline;
+            var copy = (XSSFFont)CopyFont(xlsx, font);
             copy.SetColor(rgb(font.Color));
             style.SetFont(copy);
             return style;
