@@ -1,5 +1,5 @@
 using System.Text.RegularExpressions;
-using NPOI.XSSF.UserModel;
+using NPOI.XSSF.Streaming;
 using SpireDemo01.Utils;
 using Xunit;
 
@@ -36,10 +36,10 @@ namespace SpireDemo01.Tests
             File.WriteAllText(file, text);
         }
 
-        /// <summary>Writes templates/f1/&lt;name&gt;_copy.xlsx with one sheet; each row is "cell|cell|...".</summary>
+        /// <summary>Writes templates/f1/&lt;name&gt;_copy.xlsx with one sheet; each row is "cell|cell|...". Texts are inline strings, as some writers store them.</summary>
         static void Workbook(string root, string name, string sheet, params string[] rows)
         {
-            var wb = new XSSFWorkbook();
+            using var wb = new SXSSFWorkbook();
             var sh = wb.CreateSheet(sheet);
             for (int r = 0; r < rows.Length; r++)
             {

@@ -100,6 +100,7 @@ namespace Spire.Xls
         {
             set
             {
+                FirstCell().SetBlank(); // as in Text
                 FirstCell().SetCellValue(value);
                 worksheet.Changed();
             }
@@ -111,11 +112,8 @@ namespace Spire.Xls
             set
             {
                 ICell cell = FirstCell();
-                if (string.IsNullOrEmpty(value))
-                {
-                    cell.SetBlank();
-                }
-                else
+                cell.SetBlank(); // drops an inline string too, which NPOI's SetCellValue would keep and read back over the new text
+                if (!string.IsNullOrEmpty(value))
                 {
                     cell.SetCellValue(value);
                 }
@@ -210,7 +208,7 @@ namespace Spire.Xls
             get
             {
                 ICellStyle style = range.FirstCell().CellStyle;
-                if (style.FillPattern == FillPattern.NoFill)
+                if (Worksheet.FillOf(style) == FillPattern.NoFill)
                 {
                     return System.Drawing.Color.FromArgb(255, 255, 255, 255);
                 }

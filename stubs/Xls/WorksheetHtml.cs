@@ -115,7 +115,7 @@ namespace Spire.Xls
                     : align == HorizontalAlignment.Justify || align == HorizontalAlignment.Distributed ? "justify" : "left").Append(';');
                 style.Append("vertical-align:").Append(s.VerticalAlignment == VerticalAlignment.Top ? "top" : s.VerticalAlignment == VerticalAlignment.Bottom ? "bottom" : "middle").Append(';');
                 style.Append(s.WrapText ? "white-space:normal;" : "white-space:nowrap;");
-                if (s.FillPattern != FillPattern.NoFill)
+                if (FillOf(s) != FillPattern.NoFill)
                 {
                     AppendColor(style, "background-color", s.FillForegroundColorColor);
                 }
@@ -155,6 +155,19 @@ namespace Spire.Xls
             if (rgb != null)
             {
                 style.Append($"{property}:#{rgb[0]:x2}{rgb[1]:x2}{rgb[2]:x2};");
+            }
+        }
+
+        /// <summary>The style's fill pattern; none for a patternFill without a patternType (as openpyxl writes), on which NPOI throws.</summary>
+        internal static FillPattern FillOf(ICellStyle s)
+        {
+            try
+            {
+                return s.FillPattern;
+            }
+            catch (InvalidOperationException)
+            {
+                return FillPattern.NoFill;
             }
         }
 
