@@ -1,4 +1,6 @@
 using System.Text.RegularExpressions;
+using System.Xml;
+using NPOI.XWPF.UserModel;
 using NPOI.XSSF.Streaming;
 using SpireDemo01.Utils;
 using Xunit;
@@ -52,7 +54,7 @@ namespace SpireDemo01.Tests
             wb.Write(fs);
         }
 
-        /// <summary>Runs a generator as the application does and returns the xhtml it wrote.</summary>
+        /// <summary>Runs a generator as the application does and returns the xhtml it wrote, which must be XML.</summary>
         static string Generate(string command, string root, string tempName)
         {
             string outDir = Path.Combine(root, "out");
@@ -60,7 +62,9 @@ namespace SpireDemo01.Tests
             string stdout = TestHelpers.Run(command, root, "f1", outDir, "user", tempName, "1.2.3", "out.xhtml", "T", "tpl1");
             string file = Path.Combine(outDir, "out.xhtml");
             Assert.True(File.Exists(file), "no output; the program wrote: " + stdout);
-            return File.ReadAllText(file);
+            string xhtml = File.ReadAllText(file);
+            new XmlDocument().LoadXml(xhtml); // iXBRL is XML
+            return xhtml;
         }
 
         /// <summary>Asserts a fact of the concept with the value, in a context of the IRD number and period, and an HKD unit for amounts.</summary>
@@ -68,6 +72,7 @@ namespace SpireDemo01.Tests
         {
             var fact = Regex.Match(xhtml, $"<ix:{kind} ([^>]*name=[\"']{Regex.Escape(concept)}[\"'][^>]*)>(.*?)</ix:{kind}>", RegexOptions.Singleline);
             Assert.True(fact.Success, $"no ix:{kind} {concept}");
+            Assert.DoesNotContain("<td", fact.Groups[2].Value);
             Assert.Equal(value, Regex.Replace(fact.Groups[2].Value, "<[^>]+>", "").Trim());
             var context = Regex.Match(xhtml, $"<xbrli:context id=\"{Attr(fact, "contextRef")}\">(.*?)</xbrli:context>", RegexOptions.Singleline);
             Assert.True(context.Success, "no context for " + concept);
@@ -159,9 +164,9 @@ namespace SpireDemo01.Tests
         }
 
         /// <summary>The tagging files FSExcelTagging and FSTagging read, for an amount (k1), a text (k2) and a mandatory item.</summary>
-        static (string, string)[] FsTaggingFiles(string basicFile, string basic, string template) => new[]
+        static (string, string)[] FsTaggingFiles(string basicFile, string basic) => new[]
         {
-            (basicFile, basic), ("T/template.html", template),
+            (basicFile, basic),
             ("T/allTaxonomyValue.json", $$"""
                 [{"key":"k1","ukey":"k1","elementid":"hkfrs-full_Revenue","cellvalue":"1,234,567","type":"xbrli:monetaryItemType","pType":"duration","periodtype":"{{Period}}","currency":"HKD"},
                  {"key":"k2","ukey":"k2","elementid":"hkfrs-full_NameOfReportingEntityOrOtherMeansOfIdentification","cellvalue":"ABC Limited","type":"xbrli:stringItemType","pType":"duration","periodtype":"{{Period}}","currency":"-"}]
@@ -171,6 +176,18 @@ namespace SpireDemo01.Tests
             ("T/finalise.json", $$"""[{"id":"k1","elementID":"hkfrs-full_Revenue","currency":"HKD","periodType":"duration","period":"{{Period}}","year":"2025"}]"""),
             ("T/tag.json", "[]"),
         };
+
+        /// <summary>Tags T/template.html as the application does: the amount and the text each wrapped in a span with its data-id.</summary>
+        static void TagTemplate(string root)
+        {
+            string file = Path.Combine(root, "templates", "f1", "template.html"), html = File.ReadAllText(file);
+            foreach (var (text, id) in new[] { ("1,234,567", "k1"), ("ABC Limited", "k2") })
+            {
+                Assert.Contains($">{text}<", html);
+                html = html.Replace($">{text}<", $"><span class=\"tagged tooltip\" data-id=\"{id}\">{text}</span><");
+            }
+            File.WriteAllText(file, html);
+        }
 
         static void AssertFsTagging(string x, string basic)
         {
@@ -184,30 +201,33 @@ namespace SpireDemo01.Tests
         [Fact]
         public void FSExcelTagging_turns_the_tagged_Excel_template_into_the_English_FS_document()
         {
-            const string template = """
-                <html lang="en" xmlns="http://www.w3.org/1999/xhtml" xmlns:ix="http://www.xbrl.org/2013/inlineXBRL"><head><title></title><style type='text/css'>td {font-size:10pt;}</style></head>
-                <body><div style='height:50px;'></div><div class='Section1' style='line-height:1.25;'><table cellspacing='0'>
-                <tr><td style="height:20px"><span>Name of company</span></td><td><span class="tagged tooltip" data-id="k2">ABC Limited</span></td></tr>
-                <tr><td style="height:20px"><span>Revenue</span></td><td><span class="tagged tooltip" data-id="k1">1,234,567</span></td></tr>
-                </table></div></body></html>
-                """;
-            string basic = Essential;
-            string x = Generate("FSExcelTagging", Workspace(FsTaggingFiles("basic.inf", basic, template)), "fs");
-            AssertFsTagging(x, basic);
+            string root = Workspace(FsTaggingFiles("basic.inf", Essential)), T = Path.Combine(root, "templates", "f1");
+            Workbook(root, "fs", "Statements", "ABC Limited", "Revenue|1,234,567"); // the name alone in its row
+            Assert.Equal("", TestHelpers.Run("ExcelToHtml", Path.Combine(T, "fs_copy.xlsx"), T));
+            TagTemplate(root);
+
+            AssertFsTagging(Generate("FSExcelTagging", root, "fs"), Essential);
         }
 
         [Fact]
         public void FSTagging_turns_the_tagged_Word_template_into_the_Chinese_FS_document()
         {
-            const string template = """
-                <html lang="en" xmlns="http://www.w3.org/1999/xhtml" xmlns:ix="http://www.xbrl.org/2013/inlineXBRL"><head><title></title><style type="text/css">p {margin-top:0pt;}</style></head>
-                <body><div class="Section0">
-                <p class="MsoNormal"><span>公司名稱：</span><span class="tagged tooltip" data-id="k2">ABC Limited</span></p>
-                <table><tr><td><p><span>收入</span></p></td><td><p><span class="tagged tooltip" data-id="k1">1,234,567</span></p></td></tr></table>
-                </div></body></html>
-                """;
-            string x = Generate("FSTagging", Workspace(FsTaggingFiles("new_basic.json", NewBasic, template)), "fs");
+            string root = Workspace(FsTaggingFiles("new_basic.json", NewBasic)), T = Path.Combine(root, "templates", "f1");
+            var doc = WordToHtmlTests.WithPictures(1, PictureType.PNG, WordToHtmlTests.Png);
+            var p = doc.CreateParagraph();
+            p.CreateRun().SetText("公司名稱：\t");
+            p.CreateRun().SetText("ABC Limited");
+            doc.CreateTable(1, 2).GetRow(0).GetCell(0).SetText("收入");
+            doc.GetTableArray(0).GetRow(0).GetCell(1).SetText("1,234,567");
+            string docx = Path.Combine(root, "fs.docx");
+            using (var fs = File.Create(docx))
+                doc.Write(fs);
+            Assert.Equal("", TestHelpers.Run("WordToHtml", docx, T));
+            TagTemplate(root);
+
+            string x = Generate("FSTagging", root, "fs");
             AssertFsTagging(x, NewBasic);
+            Assert.Contains("<img src=\"data:image/png;base64,", x);
         }
     }
 }

@@ -8,7 +8,7 @@ namespace SpireDemo01.Tests
 {
     public class WordToHtmlTests
     {
-        private static readonly byte[] Png = Convert.FromBase64String(
+        internal static readonly byte[] Png = Convert.FromBase64String(
             "iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8z8BQDwAEhQGAhKmMIQAAAABJRU5ErkJggg==");
 
         /// <summary>Writes the document to report.docx in a new folder, runs the job on it and returns its output.</summary>
@@ -34,7 +34,7 @@ namespace SpireDemo01.Tests
             return path;
         }
 
-        private static XWPFDocument WithPictures(int count, PictureType type, byte[] data)
+        internal static XWPFDocument WithPictures(int count, PictureType type, byte[] data)
         {
             var doc = new XWPFDocument();
             for (var i = 0; i < count; i++)

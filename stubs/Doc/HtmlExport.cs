@@ -63,7 +63,8 @@ internal class HtmlExport
         var name = styles?.GetStyle(xp.StyleID)?.Name ?? xp.StyleID ?? "";
         var heading = Regex.Match(name, @"^heading\s*([1-6])$", RegexOptions.IgnoreCase);
         var tag = heading.Success ? "h" + heading.Groups[1].Value : "p";
-        html.Append($"<{tag}{Attr("class", xp.StyleID)}{Attr("style", Css(null, xp.GetCTP().pPr?.jc))}>");
+        // Every paragraph has a class: FSTagging drops a p with neither text nor attributes, and a picture with it.
+        html.Append($"<{tag}{Attr("class", xp.StyleID ?? "Normal")}{Attr("style", Css(null, xp.GetCTP().pPr?.jc))}>");
         var start = html.Length;
         DocumentObject end = null;
         foreach (DocumentObject o in p.ChildObjects)
@@ -87,7 +88,7 @@ internal class HtmlExport
     {
         if (run.Text.Length > 0)
         {
-            var text = WebUtility.HtmlEncode(run.Text).Replace("\t", "&emsp;").Replace("\n", "<br />");
+            var text = WebUtility.HtmlEncode(run.Text).Replace("\t", "&#8195;").Replace("\n", "<br />"); // an em space: XML knows no &emsp;
             html.Append($"<span{Attr("style", Css(run.GetCTR().rPr))}>{text}</span>");
         }
         foreach (var pic in run.GetEmbeddedPictures())

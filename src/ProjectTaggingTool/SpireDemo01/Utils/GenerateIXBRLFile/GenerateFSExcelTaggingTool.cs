@@ -1795,7 +1795,7 @@ namespace SpireDemo01.Utils
         }
         public static HtmlNode getParentHtml(HtmlNode sourceNode)
         {
-            if (sourceNode.ParentNode == null)
+            if (sourceNode.ParentNode == null || sourceNode.Name == "td")
             {
                 return sourceNode;
             }
