@@ -64,24 +64,7 @@ namespace Spire.Xls
             get
             {
                 ICell cell = worksheet.Sheet.GetRow(Row - 1)?.GetCell(Column - 1);
-                if (cell == null)
-                {
-                    return "";
-                }
-                CellType type = cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType;
-                switch (type)
-                {
-                    case CellType.String:
-                        return cell.StringCellValue;
-                    case CellType.Numeric:
-                        return cell.NumericCellValue.ToString(CultureInfo.InvariantCulture);
-                    case CellType.Boolean:
-                        return cell.BooleanCellValue ? "TRUE" : "FALSE";
-                    case CellType.Error:
-                        return FormulaError.ForInt(cell.ErrorCellValue).String;
-                    default:
-                        return "";
-                }
+                return cell == null ? "" : TextOf(cell, number => number.ToString(CultureInfo.InvariantCulture));
             }
             set
             {
@@ -169,6 +152,24 @@ namespace Spire.Xls
             }
         }
 
+        /// <summary>The cell's text (a formula's last result), with numbers written by the given function.</summary>
+        internal static string TextOf(ICell cell, Func<double, string> number)
+        {
+            switch (cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType)
+            {
+                case CellType.String:
+                    return cell.StringCellValue;
+                case CellType.Numeric:
+                    return number(cell.NumericCellValue);
+                case CellType.Boolean:
+                    return cell.BooleanCellValue ? "TRUE" : "FALSE";
+                case CellType.Error:
+                    return FormulaError.ForInt(cell.ErrorCellValue).String;
+                default:
+                    return "";
+            }
+        }
+
         internal ICell FirstCell() => Cell(Row, Column);
 
         private ICell Cell(int row, int column)
@@ -212,9 +213,7 @@ namespace Spire.Xls
                 {
                     return System.Drawing.Color.FromArgb(255, 255, 255, 255);
                 }
-                byte[] rgb = style is XSSFCellStyle xssf
-                    ? xssf.FillForegroundXSSFColor?.RGBWithTint
-                    : ((NPOI.HSSF.Util.HSSFColor)style.FillForegroundColorColor)?.RGB;
+                byte[] rgb = Worksheet.RgbOf(style.FillForegroundColorColor);
                 return rgb == null ? System.Drawing.Color.FromArgb(255, 255, 255, 255) : System.Drawing.Color.FromArgb(255, rgb[0], rgb[1], rgb[2]);
             }
             set

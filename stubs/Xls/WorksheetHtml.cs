@@ -100,10 +100,7 @@ namespace Spire.Xls
             {
                 ICellStyle s = cell.CellStyle;
                 CellType type = cell.CellType == CellType.Formula ? cell.CachedFormulaResultType : cell.CellType;
-                text = type == CellType.Numeric ? formatter.FormatRawCellContents(cell.NumericCellValue, s.DataFormat, s.GetDataFormatString())
-                    : type == CellType.String ? cell.StringCellValue
-                    : type == CellType.Boolean ? (cell.BooleanCellValue ? "TRUE" : "FALSE")
-                    : type == CellType.Error ? FormulaError.ForInt(cell.ErrorCellValue).String : "";
+                text = CellRange.TextOf(cell, number => formatter.FormatRawCellContents(number, s.DataFormat, s.GetDataFormatString()));
                 IFont font = s.GetFont(Workbook.Book);
                 style.Append($"font-family:'{font.FontName}';font-size:{font.FontHeightInPoints}pt;");
                 style.Append(font.IsBold ? "font-weight:bold;" : "").Append(font.IsItalic ? "font-style:italic;" : "");
@@ -149,9 +146,13 @@ namespace Spire.Xls
             AppendColor(style, $"border-{side}-color", s is XSSFCellStyle x ? xssfColor(x) : ((HSSFWorkbook)Workbook.Book).GetCustomPalette().GetColor(index));
         }
 
+        /// <summary>The colour's red, green and blue, or null for none or automatic.</summary>
+        internal static byte[] RgbOf(IColor color) =>
+            color is XSSFColor x ? x.RGBWithTint ?? x.RGB : color is HSSFColor h && h.Indexed != HSSFColor.Automatic.Index ? h.RGB : null;
+
         private static void AppendColor(StringBuilder style, string property, IColor color)
         {
-            byte[] rgb = color is XSSFColor x ? x.RGBWithTint ?? x.RGB : color is HSSFColor h && h.Indexed != HSSFColor.Automatic.Index ? h.RGB : null;
+            byte[] rgb = RgbOf(color);
             if (rgb != null)
             {
                 style.Append($"{property}:#{rgb[0]:x2}{rgb[1]:x2}{rgb[2]:x2};");
