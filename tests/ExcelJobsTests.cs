@@ -13,9 +13,11 @@ namespace SpireDemo01.Tests
         private readonly string dir = TestHelpers.NewFolder();
 
         /// <summary>Sheets named by the keys, each row's cells given as "a|b|c" (a number where the text reads as one).</summary>
-        private string Book(params (string Name, string[] Rows)[] sheets)
+        private string Book(params (string Name, string[] Rows)[] sheets) => Book(new XSSFWorkbook(), sheets);
+
+        /// <summary>The same in the given workbook, saved as book.xls for the old format.</summary>
+        private string Book(IWorkbook wb, params (string Name, string[] Rows)[] sheets)
         {
-            var wb = new XSSFWorkbook();
             foreach (var (name, rows) in sheets)
             {
                 ISheet sheet = wb.CreateSheet(name);
@@ -29,7 +31,7 @@ namespace SpireDemo01.Tests
                     }
                 }
             }
-            return TestHelpers.Save(wb, dir, "book.xlsx");
+            return TestHelpers.Save(wb, dir, wb is XSSFWorkbook ? "book.xlsx" : "book.xls");
         }
 
         private static IWorkbook Open(string path)
@@ -47,12 +49,15 @@ namespace SpireDemo01.Tests
         [Fact]
         public void SaveExcel_SetsValuesInsertsAndDeletesRowsAndRecalculates()
         {
-            string book = Book(("S", new[] { "head|1|2|", "keep|3|4|", "drop|5|6|" }));
+            string book = Book(("S", new[] { "head|1|2|", "note", "keep|3|4|", "drop|5|6|" }));
             var wb = Open(book);
             wb.GetSheetAt(0).GetRow(0).GetCell(3).SetCellFormula("B1+C1");
+            wb.GetSheetAt(0).AddMergedRegion(new CellRangeAddress(1, 1, 0, 2)); // moves down with its height
+            wb.GetSheetAt(0).GetRow(1).HeightInPoints = 30;
+            wb.GetSheetAt(0).AddMergedRegion(new CellRangeAddress(3, 3, 0, 1)); // goes with its row
             TestHelpers.Save(wb, dir, "book.xlsx");
             File.WriteAllText(Path.Combine(dir, "cells.json"), """
-                [{"SheetIndex":0,"RowIndexActual":2,"ControlType":3,"Status":1},
+                [{"SheetIndex":0,"RowIndexActual":3,"ControlType":3,"Status":1},
                  {"SheetIndex":0,"RowIndex":2,"ColumnIndex":1,"ControlType":2,"MergeCount":2,"Status":1},
                  {"SheetIndex":0,"RowIndex":0,"ColumnIndex":1,"ControlType":1,"DataType":2,"Value":"40","Status":1},
                  {"SheetIndex":0,"RowIndex":1,"ColumnIndex":0,"ControlType":1,"DataType":1,"Value":"new text","Status":1},
@@ -64,9 +69,11 @@ namespace SpireDemo01.Tests
             ISheet sheet = Open(book).GetSheetAt(0);
             Assert.Equal(42, sheet.GetRow(0).GetCell(3).NumericCellValue);
             Assert.Equal("new text", Text(sheet, 1, 0));
-            Assert.Equal("keep", Text(sheet, 2, 0));
-            Assert.Equal(2, sheet.LastRowNum);
-            Assert.Equal("A2:C2", sheet.GetMergedRegion(0).FormatAsString());
+            Assert.Equal("note", Text(sheet, 2, 0));
+            Assert.Equal(30, sheet.GetRow(2).HeightInPoints);
+            Assert.Equal("keep", Text(sheet, 3, 0));
+            Assert.Equal(3, sheet.LastRowNum);
+            Assert.Equal(new[] { "A2:C2", "A3:C3" }, sheet.MergedRegions.Select(m => m.FormatAsString()).Order());
             Assert.Equal(BorderStyle.Thin, sheet.GetRow(0).GetCell(2).CellStyle.BorderBottom);
         }
 
@@ -114,23 +121,31 @@ namespace SpireDemo01.Tests
             Assert.Equal("empty sheet", TestHelpers.Run("DeleteHideOrGroupRowOrColumn", Book(("S", new[] { "a" }), ("Empty", new string[0]))));
         }
 
-        [Fact]
-        public void DeleteRowOrColumn_DeletesHiddenRowsAndColumnsKeepingMerges()
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void DeleteRowOrColumn_DeletesHiddenRowsAndColumnsMovingMergesWidthsAndHeights(bool xlsx)
         {
-            var wb = Open(Book(("S", new[] { "a|b|c|d", "hidden|x|x|x", "e|f|g|h" })));
+            var wb = Open(Book(xlsx ? new XSSFWorkbook() : new NPOI.HSSF.UserModel.HSSFWorkbook(), ("S", new[] { "a|b|c|d|e", "hidden|x|x|x|x", "f|g|h|i|j" })));
             ISheet sheet = wb.GetSheetAt(0);
             sheet.GetRow(1).ZeroHeight = true;
+            sheet.AddMergedRegion(new CellRangeAddress(1, 1, 0, 1)); // goes with its row
             sheet.SetColumnHidden(1, true);
+            sheet.SetColumnHidden(4, true); // the last used column
             sheet.AddMergedRegion(new CellRangeAddress(2, 2, 2, 3));
-            string book = TestHelpers.Save(wb, dir, "book.xlsx");
+            sheet.SetColumnWidth(2, 25 * 256);
+            sheet.GetRow(2).HeightInPoints = 30;
+            string book = TestHelpers.Save(wb, dir, xlsx ? "book.xlsx" : "book.xls");
 
             Assert.Equal("", TestHelpers.Run("DeleteRowOrColumn", book, dir));
 
             sheet = Open(book).GetSheetAt(0);
             Assert.Equal(new[] { "a", "c", "d" }, sheet.GetRow(0).Cells.Select(c => c.ToString()));
-            Assert.Equal(new[] { "e", "g", "h" }, sheet.GetRow(1).Cells.Select(c => c.ToString()));
-            Assert.Equal("B2:C2", sheet.GetMergedRegion(0).FormatAsString());
-            Assert.False(sheet.IsColumnHidden(1));
+            Assert.Equal(new[] { "f", "h", "i" }, sheet.GetRow(1).Cells.Select(c => c.ToString()));
+            Assert.Equal("B2:C2", Assert.Single(sheet.MergedRegions).FormatAsString());
+            Assert.Equal(25 * 256, sheet.GetColumnWidth(1));
+            Assert.Equal(30, sheet.GetRow(1).HeightInPoints);
+            Assert.Equal("", TestHelpers.Run("DeleteHideOrGroupRowOrColumn", book));
         }
 
         [Fact]
@@ -152,13 +167,19 @@ namespace SpireDemo01.Tests
         [Fact]
         public void AnalysisSheetName_NamesSheetsByFirstCellAndDeletesFirstRow()
         {
-            string book = Book(("S1", new[] { "Profit and loss", "Revenue|1" }), ("S2", new[] { "Balance sheet", "Cash|2" }));
+            var wb = Open(Book(("S1", new[] { "Profit and loss", "Revenue|1", "Note" }), ("S2", new[] { "Balance sheet", "Cash|2" })));
+            wb.GetSheetAt(0).AddMergedRegion(new CellRangeAddress(0, 0, 0, 1)); // the title, deleted with its row
+            wb.GetSheetAt(0).AddMergedRegion(new CellRangeAddress(2, 2, 0, 1));
+            wb.GetSheetAt(0).GetRow(2).HeightInPoints = 30;
+            string book = TestHelpers.Save(wb, dir, "book.xlsx");
 
             Assert.Equal("", TestHelpers.Run("AnalysisSheetName", book, dir));
 
             Assert.Equal(new[] { "Profit and loss", "Balance sheet" }, JArray.Parse(File.ReadAllText(Path.Combine(dir, "sheetname.json"))).Select(s => (string)s["sheetname"]));
-            IWorkbook wb = Open(book);
+            wb = Open(book);
             Assert.Equal("Revenue", Text(wb.GetSheetAt(0), 0, 0));
+            Assert.Equal("A2:B2", Assert.Single(wb.GetSheetAt(0).MergedRegions).FormatAsString());
+            Assert.Equal(30, wb.GetSheetAt(0).GetRow(1).HeightInPoints);
             Assert.Equal("Cash", Text(wb.GetSheetAt(1), 0, 0));
         }
 
@@ -189,8 +210,9 @@ namespace SpireDemo01.Tests
         [Fact]
         public void VersionControl_AppliesSheetJsonAndWritesEncryptedInsertRows()
         {
-            string book = Book(("Profit", new[] { "a|b|c|d", "Revenue|[+]|Sales|1", "Other|[ - ]|Item|2", "e|f|g|h" }), ("Evaluation Warning", new[] { "x" }));
-            File.Move(book, Path.Combine(dir, "key_copy.xlsx"));
+            var wb = Open(Book(("Profit", new[] { "a|b|c|d", "Revenue|[+]|Sales|1", "Other|[ - ]|Item|2", "e|f|g|h" }), ("Evaluation Warning", new[] { "x" })));
+            wb.GetSheetAt(0).AddMergedRegion(new CellRangeAddress(3, 3, 0, 3)); // moves down under the inserted row
+            TestHelpers.Save(wb, dir, "key_copy.xlsx");
             File.WriteAllText(Path.Combine(dir, "analysis.json"), """
                 [{"sheetindex":0,"rowindex":1,"columnindex":3,"colstatus":1,"startPos":3,"endPos":3},
                  {"sheetindex":0,"rowindex":2,"columnindex":3,"colstatus":1,"startPos":3,"endPos":3}]
@@ -211,6 +233,7 @@ namespace SpireDemo01.Tests
             Assert.Equal(1000, sheet.GetRow(1).GetCell(3).NumericCellValue);
             Assert.Equal("5.5罐", Text(sheet, 2, 3));
             Assert.Equal("Other", Text(sheet, 3, 0));
+            Assert.Equal("A5:D5", Assert.Single(sheet.MergedRegions).FormatAsString());
         }
     }
 }

@@ -202,8 +202,11 @@ namespace SpireDemo01.Tests
         public void FSExcelTagging_turns_the_tagged_Excel_template_into_the_English_FS_document()
         {
             string root = Workspace(FsTaggingFiles("basic.inf", Essential)), T = Path.Combine(root, "templates", "f1");
-            Workbook(root, "fs", "Statements", "ABC Limited", "Revenue|1,234,567"); // the name alone in its row
-            Assert.Equal("", TestHelpers.Run("ExcelToHtml", Path.Combine(T, "fs_copy.xlsx"), T));
+            Workbook(root, "fs", "Statements", "ABC Limited", "|1,234,567"); // a title merged across its row, an amount alone in its row
+            var book = new NPOI.XSSF.UserModel.XSSFWorkbook(Path.Combine(T, "fs_copy.xlsx"));
+            book.GetSheetAt(0).AddMergedRegion(new NPOI.SS.Util.CellRangeAddress(0, 0, 0, 1));
+            TestHelpers.Save(book, T, "fs.xlsx");
+            Assert.Equal("", TestHelpers.Run("ExcelToHtml", Path.Combine(T, "fs.xlsx"), T));
             TagTemplate(root);
 
             AssertFsTagging(Generate("FSExcelTagging", root, "fs"), Essential);

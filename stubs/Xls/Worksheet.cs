@@ -85,10 +85,7 @@ namespace Spire.Xls
 
         public void InsertRow(int rowIndex)
         {
-            if (rowIndex - 1 <= Sheet.LastRowNum)
-            {
-                Sheet.ShiftRows(rowIndex - 1, Sheet.LastRowNum, 1);
-            }
+            MoveRows(rowIndex - 1, 1);
             Sheet.CreateRow(rowIndex - 1);
             Changed();
         }
@@ -96,17 +93,12 @@ namespace Spire.Xls
         public void DeleteRow(int index)
         {
             int row = index - 1;
-            List<CellRangeAddress> regions = TakeMerges();
             IRow old = Sheet.GetRow(row);
             if (old != null)
             {
                 Sheet.RemoveRow(old);
             }
-            if (row < Sheet.LastRowNum)
-            {
-                Sheet.ShiftRows(row + 1, Sheet.LastRowNum, -1);
-            }
-            PutMerges(regions, row, int.MaxValue);
+            MoveRows(row, -1);
             Changed();
         }
 
@@ -123,6 +115,7 @@ namespace Spire.Xls
                 }
             }
             int last = Math.Max(LastColumn - 1, column);
+            var widths = Enumerable.Range(column + 1, last - column + 1).Select(c => (Width: Sheet.GetColumnWidth(c), Hidden: Sheet.IsColumnHidden(c))).ToList();
             if (column < last && Sheet is XSSFSheet xssf)
             {
                 xssf.ShiftColumns(column + 1, last, -1);
@@ -131,7 +124,12 @@ namespace Spire.Xls
             {
                 ShiftCellsLeft(column + 1, last);
             }
-            PutMerges(regions, int.MaxValue, column);
+            for (int c = column; c <= last; c++)
+            {
+                Sheet.SetColumnWidth(c, widths[c - column].Width);
+                Sheet.SetColumnHidden(c, widths[c - column].Hidden);
+            }
+            PutMerges(regions, int.MaxValue, column, -1);
             Changed();
         }
 
@@ -158,19 +156,53 @@ namespace Spire.Xls
             return regions;
         }
 
-        /// <summary>Puts the merges back, moved for the deleted row or column.</summary>
-        private void PutMerges(List<CellRangeAddress> regions, int row, int column)
+        /// <summary>
+        /// Moves the rows below row (from row itself when inserting) by rows down, or up when negative, with their heights,
+        /// hidden flags and merges; NPOI's shift leaves the heights and drops the merges.
+        /// </summary>
+        private void MoveRows(int row, int by)
+        {
+            List<CellRangeAddress> regions = TakeMerges();
+            int first = by > 0 ? row : row + 1, last = Sheet.LastRowNum;
+            var heights = Enumerable.Range(first, Math.Max(last - first + 1, 0)).Select(r => Sheet.GetRow(r))
+                .Select(r => (Height: r == null || r.Height == Sheet.DefaultRowHeight ? (short)-1 : r.Height, Hidden: r?.ZeroHeight == true)).ToList();
+            if (first <= last)
+            {
+                Sheet.ShiftRows(first, last, by);
+            }
+            for (int r = Math.Min(first, first + by); r <= last + Math.Max(by, 0); r++)
+            {
+                IRow moved = Sheet.GetRow(r);
+                int source = r - by - first;
+                if (moved != null)
+                {
+                    bool came = source >= 0 && source < heights.Count;
+                    moved.Height = came ? heights[source].Height : (short)-1;
+                    moved.ZeroHeight = came && heights[source].Hidden;
+                }
+            }
+            PutMerges(regions, row, int.MaxValue, by);
+        }
+
+        /// <summary>
+        /// Puts the merges back, moved for the inserted or deleted row or column: those below or right of it move, those
+        /// across it grow or shrink, and those wholly in a deleted row or column go with it.
+        /// </summary>
+        private void PutMerges(List<CellRangeAddress> regions, int row, int column, int by)
         {
             foreach (CellRangeAddress region in regions)
             {
-                var moved = new CellRangeAddress(region.FirstRow > row ? region.FirstRow - 1 : region.FirstRow, region.LastRow >= row ? region.LastRow - 1 : region.LastRow,
-                    region.FirstColumn > column ? region.FirstColumn - 1 : region.FirstColumn, region.LastColumn >= column ? region.LastColumn - 1 : region.LastColumn);
-                if (moved.LastRow >= moved.FirstRow && moved.LastColumn >= moved.FirstColumn && moved.NumberOfCells > 1)
+                int firstRow = Moved(region.FirstRow, row, by, true), lastRow = Moved(region.LastRow, row, by, false);
+                int firstColumn = Moved(region.FirstColumn, column, by, true), lastColumn = Moved(region.LastColumn, column, by, false);
+                if (lastRow >= firstRow && lastColumn >= firstColumn && (lastRow > firstRow || lastColumn > firstColumn))
                 {
-                    Sheet.AddMergedRegion(moved);
+                    Sheet.AddMergedRegion(new CellRangeAddress(firstRow, lastRow, firstColumn, lastColumn));
                 }
             }
         }
+
+        /// <summary>Where a merge's first or last row (or column) goes when one is inserted (by 1) or deleted (by -1) at at.</summary>
+        private static int Moved(int index, int at, int by, bool first) => index > at || index == at && (by > 0 || !first) ? index + by : index;
 
         /// <summary>Moves the cells of columns first..last one column to the left (the old format has no column shift).</summary>
         private void ShiftCellsLeft(int first, int last)
@@ -183,14 +215,10 @@ namespace Spire.Xls
                     ICell from = row.GetCell(c);
                     if (from != null)
                     {
-                        row.MoveCell(from, c - 1);
+                        row.CopyCell(c, c - 1); // NPOI's MoveCell leaves the cell's record in its old column
+                        row.RemoveCell(from);
                     }
                 }
-            }
-            for (int c = first; c <= last + 1; c++)
-            {
-                Sheet.SetColumnWidth(c - 1, Sheet.GetColumnWidth(c));
-                Sheet.SetColumnHidden(c - 1, Sheet.IsColumnHidden(c));
             }
         }
 

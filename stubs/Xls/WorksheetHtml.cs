@@ -15,8 +15,9 @@ namespace Spire.Xls
         /// <summary>
         /// Writes the used range (A1 to the last used row and column) as one table under body: one tr a row and
         /// one td a column, merged cells spanned and the cells they cover left out, each td styled inline with its
-        /// height, font, alignment, fill and borders (widths without a unit, as the callers patch them). Pictures are
-        /// data-URI imgs placed by a class rule in the style element. Both style modes write the same file.
+        /// height, font, alignment, fill and borders (widths without a unit, as the callers patch them). Each td stands
+        /// on a line of its own, an empty one holding &amp;nbsp;. Pictures are data-URI imgs placed by a class rule in
+        /// the style element. Both style modes write the same file.
         /// </summary>
         public void SaveToHtml(string fileName, HTMLOptions options)
         {
@@ -58,7 +59,7 @@ namespace Spire.Xls
             var formatter = new DataFormatter();
             for (int r = 0; r < rows; r++)
             {
-                body.Append("<tr>");
+                body.Append("<tr>\r\n");
                 for (int c = 0; c < columns; c++)
                 {
                     if (spans.TryGetValue((r, c), out CellRangeAddress span))
@@ -129,7 +130,7 @@ namespace Spire.Xls
                 ICellStyle s = bottom.CellStyle;
                 AppendBorder(style, "bottom", s.BorderBottom, s, x => x.BottomBorderXSSFColor, s.BottomBorderColor);
             }
-            return $" style=\"{style}\">{Encode(text).Replace("\n", "<br>")}</td>";
+            return $" style=\"{style}\">{(text.Length == 0 ? "&nbsp;" : Encode(text).Replace("\n", "<br>"))}</td>\r\n";
         }
 
         private void AppendBorder(StringBuilder style, string side, BorderStyle border, ICellStyle s, Func<XSSFCellStyle, XSSFColor> xssfColor, short index)

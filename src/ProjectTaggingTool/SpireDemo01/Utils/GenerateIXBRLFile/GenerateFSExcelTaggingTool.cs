@@ -1795,7 +1795,7 @@ namespace SpireDemo01.Utils
         }
         public static HtmlNode getParentHtml(HtmlNode sourceNode)
         {
-            if (sourceNode.ParentNode == null || sourceNode.Name == "td")
+            if (sourceNode.ParentNode == null)
             {
                 return sourceNode;
             }
