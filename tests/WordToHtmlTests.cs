@@ -1,4 +1,5 @@
 using HtmlAgilityPack;
+using NPOI.OpenXmlFormats.Wordprocessing;
 using NPOI.POIFS.FileSystem;
 using NPOI.XSSF.UserModel;
 using NPOI.XWPF.UserModel;
@@ -74,6 +75,48 @@ namespace SpireDemo01.Tests
             Assert.Contains("text-decoration:none", linkText.GetAttributeValue("style", ""));
             Assert.Null(section.SelectSingleNode("//a"));
             Assert.True(File.Exists(Path.Join(outDir, "judge", "word", "document.xml")));
+        }
+
+        [Fact]
+        public void WordToHtml_KeepsContentControlsSimpleFieldsAndVerticalMerges()
+        {
+            static CT_R Text(string text)
+            {
+                var r = new CT_R();
+                r.AddNewT().Value = text;
+                return r;
+            }
+            var doc = new XWPFDocument();
+            doc.Document.body.AddNewSdt().AddNewSdtContent().AddNewP().AddNewR().AddNewT().Value = "Contents";
+            var p = doc.CreateParagraph();
+            p.CreateRun().SetText("Dated ");
+            var date = p.GetCTP().AddNewFldSimple();
+            date.instr = " DATE ";
+            date.Items.Add(Text("1 May 2025"));
+            date.ItemsElementName.Add(ItemsChoiceType13.r);
+            // A content control holding a run and a link: the job replaces the link inside the control.
+            var link = new CT_Hyperlink1 { anchor = "acme", Items = { Text("ACME") }, ItemsElementName = { ItemsChoiceType12.r } };
+            p.GetCTP().AddNewSdt().sdtContent = new CT_SdtContentRun
+            {
+                Items = { Text(" for "), link }, ItemsElementName = { ItemsChoiceType18.r, ItemsChoiceType18.hyperlink }
+            };
+            // Across two columns, then down two rows: the merge's column counts the span before it.
+            var table = doc.CreateTable(2, 3);
+            table.GetRow(0).MergeCells(0, 1);
+            table.GetRow(0).GetCell(0).SetText("Across");
+            table.GetRow(0).GetCell(1).SetText("Down");
+            table.GetRow(0).GetCell(1).GetCTTc().AddNewTcPr().AddNewVMerge().val = ST_Merge.restart;
+            table.GetRow(1).GetCell(0).SetText("b2");
+            table.GetRow(1).GetCell(1).SetText("c2");
+            table.GetRow(1).GetCell(2).GetCTTc().AddNewTcPr().AddNewVMerge();
+
+            Assert.Equal("", Run(doc, out var outDir));
+            var page = new HtmlDocument();
+            page.Load(Path.Join(outDir, "template.html"));
+            var section = page.DocumentNode.SelectSingleNode("/html/body/div[@class='Section0']");
+            Assert.Equal("ContentsDated 1 May 2025 for ACMEAcrossDownb2c2", section.InnerText.Replace("\n", ""));
+            Assert.Equal("2", section.SelectSingleNode("table/tr[1]/td[normalize-space()='Down']").GetAttributeValue("rowspan", ""));
+            Assert.Equal(2, section.SelectNodes("table/tr[2]/td").Count);
         }
 
         [Fact]

@@ -1,4 +1,6 @@
 // Stands in for Spire.Doc, which no package registry here serves: only the members SpireDemo01 calls, handing on to NPOI's XWPF.
+using System.Collections;
+using System.Reflection;
 using NPOI.XWPF.UserModel;
 using Spire.Doc.Collections;
 using Spire.Doc.Documents;
@@ -15,6 +17,11 @@ public class DocumentObject
 
     /// <summary>The XWPF paragraph or table, or the run, hyperlink or equation in a paragraph, that this object is.</summary>
     internal object Xml { get; }
+    /// <summary>
+    /// The XML items (with their element names) a paragraph's object stands in: the paragraph's, or a content control's
+    /// or simple field's in it.
+    /// </summary>
+    internal (IList Items, IList Names) In { get; set; }
     internal DocumentObjectCollection Owner { get; set; }
     public DocumentObjectType DocumentObjectType { get; }
     public DocumentObject NextSibling => Owner?.After(this);
@@ -41,14 +48,21 @@ public class Body
 
     public DocumentObjectCollection ChildObjects { get; }
 
-    /// <summary>The paragraphs and tables of a body or a cell (content controls are left out).</summary>
-    internal static DocumentObjectCollection Read(IEnumerable<IBodyElement> elements) =>
-        new(elements.Select(e => e switch
+    // NPOI reads a content control's paragraphs and tables but keeps them private.
+    private static readonly FieldInfo SdtElements =
+        typeof(XWPFSDTContent).GetField("bodyElements", BindingFlags.Instance | BindingFlags.NonPublic);
+
+    /// <summary>The paragraphs and tables of a body or a cell; a content control's read as if they stood in its place.</summary>
+    internal static DocumentObjectCollection Read(IEnumerable<IBodyElement> elements) => new(Objects(elements));
+
+    private static IEnumerable<DocumentObject> Objects(IEnumerable<IBodyElement> elements) =>
+        elements.SelectMany<IBodyElement, DocumentObject>(e => e switch
         {
-            XWPFParagraph p => new Paragraph(p),
-            XWPFTable t => new Table(t),
-            _ => (DocumentObject)null
-        }).Where(o => o != null));
+            XWPFParagraph p => [new Paragraph(p)],
+            XWPFTable t => [new Table(t)],
+            XWPFSDT s => Objects(((IEnumerable)SdtElements.GetValue(s.Content)).OfType<IBodyElement>()),
+            _ => []
+        });
 }
 
 public class Table : DocumentObject

@@ -32,7 +32,7 @@ public class DocumentObjectCollection : IEnumerable
     public void RemoveAt(int index)
     {
         var o = items[index];
-        var k = paragraph?.Items.IndexOf(o.Xml) ?? -1;
+        var k = o.In.Items?.IndexOf(o.Xml) ?? -1;
         if (paragraph != null && k < 0)
             throw new NotSupportedException("Only whole runs, fields and equations are removed from a paragraph.");
         var count = o is Field f ? items.IndexOf(f.End) - index + 1 : 1;
@@ -40,8 +40,8 @@ public class DocumentObjectCollection : IEnumerable
         items.RemoveRange(index, count);
         if (k < 0)
             return;
-        paragraph.Items.RemoveAt(k);
-        paragraph.ItemsElementName.RemoveAt(k);
+        o.In.Items.RemoveAt(k);
+        o.In.Names.RemoveAt(k);
     }
 
     public void Insert(int index, DocumentObject o)
@@ -52,10 +52,12 @@ public class DocumentObjectCollection : IEnumerable
         o.Owner = this;
         if (paragraph == null)
             return;
-        // The run goes before the XML of the next object that stands directly in the paragraph.
-        var k = items.Skip(index + 1).Select(n => paragraph.Items.IndexOf(n.Xml))
-            .FirstOrDefault(i => i >= 0, paragraph.Items.Count);
-        paragraph.Items.Insert(k, o.Xml);
-        paragraph.ItemsElementName.Insert(k, ParagraphItemsChoiceType.r);
+        // The run goes before the XML of the next object that stands in the paragraph or a content control or simple
+        // field in it, among that object's items (each has its own enum of element names, all naming a run "r").
+        var next = items.Skip(index + 1).FirstOrDefault(n => n.In.Items?.Contains(n.Xml) == true);
+        o.In = next?.In ?? (paragraph.Items, paragraph.ItemsElementName);
+        var k = next == null ? o.In.Items.Count : o.In.Items.IndexOf(next.Xml);
+        o.In.Items.Insert(k, o.Xml);
+        o.In.Names.Insert(k, Enum.Parse(o.In.Names.GetType().GenericTypeArguments[0], "r"));
     }
 }

@@ -105,12 +105,18 @@ internal class HtmlExport
         var borders = x.GetCTTbl().tblPr?.tblBorders ?? styles?.GetStyle(x.StyleID)?.GetCTStyle().tblPr?.tblBorders;
         var lined = Lined(borders?.insideH) || Lined(borders?.top) ? " style=\"border:1px solid #000\"" : "";
         html.Append("<table style=\"border-collapse:collapse\">\n");
-        foreach (var row in t.Rows)
+        // Each row's cells with their first grid columns; a cell continuing a vertical merge is left out, the cell
+        // above spanning its row.
+        var rows = t.Rows.Select((r, i) => r.Cells
+            .Select((c, j) => (Cell: c, Col: Before(x.Rows[i]) + r.Cells.Take(j).Sum(Span))).ToList()).ToList();
+        for (var i = 0; i < rows.Count; i++)
         {
             html.Append("<tr>");
-            foreach (var cell in row.Cells)
+            foreach (var (cell, col) in rows[i].Where(c => !Continues(c.Cell)))
             {
-                html.Append($"<td{Attr("colspan", cell.Cell.GetCTTc().tcPr?.gridSpan?.val)}{lined}>");
+                var below = rows.Skip(i + 1).TakeWhile(r => r.Any(c => c.Col == col && Continues(c.Cell))).Count();
+                var rowspan = below > 0 ? (below + 1).ToString() : null;
+                html.Append($"<td{Attr("colspan", cell.Cell.GetCTTc().tcPr?.gridSpan?.val)}{Attr("rowspan", rowspan)}{lined}>");
                 Write(cell.ChildObjects);
                 html.Append("</td>");
             }
@@ -118,6 +124,13 @@ internal class HtmlExport
         }
         html.Append("</table>\n");
     }
+
+    private static bool Continues(TableCell c) => c.Cell.GetCTTc().tcPr?.vMerge is { } v && v.val != ST_Merge.restart;
+
+    /// <summary>The grid columns a cell spans, and those a row skips before its first cell.</summary>
+    private static int Span(TableCell c) => int.Parse(c.Cell.GetCTTc().tcPr?.gridSpan?.val ?? "1");
+
+    private static int Before(XWPFTableRow r) => int.Parse(r.GetCTRow().trPr?.GetGridBeforeList().FirstOrDefault()?.val ?? "0");
 
     private static bool Lined(CT_Border b) => b != null && b.val != ST_Border.none && b.val != ST_Border.nil;
 
