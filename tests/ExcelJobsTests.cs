@@ -126,7 +126,8 @@ namespace SpireDemo01.Tests
         [InlineData(false)]
         public void DeleteRowOrColumn_DeletesHiddenRowsAndColumnsMovingMergesWidthsAndHeights(bool xlsx)
         {
-            var wb = Open(Book(xlsx ? new XSSFWorkbook() : new NPOI.HSSF.UserModel.HSSFWorkbook(), ("S", new[] { "a|b|c|d|e", "hidden|x|x|x|x", "f|g|h|i|j" })));
+            string book = Book(xlsx ? new XSSFWorkbook() : new NPOI.HSSF.UserModel.HSSFWorkbook(), ("S", new[] { "a|b|c|d|e", "hidden|x|x|x|x", "f|g|h|i|j" }));
+            var wb = Open(book);
             ISheet sheet = wb.GetSheetAt(0);
             sheet.GetRow(1).ZeroHeight = true;
             sheet.AddMergedRegion(new CellRangeAddress(1, 1, 0, 1)); // goes with its row
@@ -135,7 +136,7 @@ namespace SpireDemo01.Tests
             sheet.AddMergedRegion(new CellRangeAddress(2, 2, 2, 3));
             sheet.SetColumnWidth(2, 25 * 256);
             sheet.GetRow(2).HeightInPoints = 30;
-            string book = TestHelpers.Save(wb, dir, xlsx ? "book.xlsx" : "book.xls");
+            TestHelpers.Save(wb, dir, Path.GetFileName(book));
 
             Assert.Equal("", TestHelpers.Run("DeleteRowOrColumn", book, dir));
 
