@@ -90,37 +90,49 @@ namespace SpireDemo01.Tests
         const string Duration = "<xbrli:startDate>2024-04-01</xbrli:startDate><xbrli:endDate>2025-03-31</xbrli:endDate>";
         const string Instant = "<xbrli:instant>2025-03-31</xbrli:instant>";
 
+        /// <summary>A TC workspace: the basic information, the tax return form and the given files.</summary>
+        static string TcWorkspace(string basic, params (string Path, string Text)[] files) => Workspace(new[]
+        {
+            ("new_basic.json", basic),
+            ("taxReturnForm.json", """
+                [{"taxonomy":"tc_BasisPeriodStartDate","show":true,"answer":"2024-04-01"},{"taxonomy":"tc_BasisPeriodEndDate","show":true,"answer":"2025-03-31"},
+                 {"taxonomy":"tc_AssessableProfitsAdjustedLossOfThePeriod","show":true,"answer":"100,000"}]
+                """),
+            ("T/duplicatetag.json", "[]"), ("T/allTaxonomyValue.json", "[]"),
+            ("T/mandtoryfield.json", """["tc_DepreciationAndAmortisation"]"""),
+        }.Concat(files).ToArray());
+
         [Fact]
         public void TC_tags_cells_basic_information_software_and_partners()
         {
             const string manualTags = """
                 [{"taxonomy":{"TagIdentifier":"tc_ProfitLossBeforeTaxation"},"cell":{"itemId":"f1","sheetOrder":0,"row":1,"col":1},"ukey":"m1"},
-                 {"taxonomy":{"TagIdentifier":"tc_DescriptionOfAdjustment"},"cell":{"itemId":"f1","sheetOrder":0,"row":2,"col":1},"ukey":"m2"}]
+                 {"taxonomy":{"TagIdentifier":"tc_DescriptionOfAdjustment"},"cell":{"itemId":"f1","sheetOrder":0,"row":2,"col":1},"ukey":"m2"},
+                 {"taxonomy":{"TagIdentifier":"tc_AssessableProfitsAdjustedLossOfThePeriodHKD"},"cell":{"itemId":"f1","sheetOrder":0,"row":3,"col":1},"ukey":"m3"}]
                 """;
             const string partners = """
                 [{"key":"p1","precedentpartner":"1","name":"CHAN Tai Man","dateentered":"01/01/2020","hkidorno":"A1234567","ratio":"60%","adjustedloss":"60,000","mpfso":"18,000","personal":"0"},
                  {"key":"sum","ratio":"100%","adjustedloss":"100,000"}]
                 """;
-            string basic = NewBasic.Replace(Ird, "TP123456");
-            string root = Workspace(
-                ("new_basic.json", basic),
-                ("taxReturnForm.json", """
-                    [{"taxonomy":"tc_BasisPeriodStartDate","show":true,"answer":"2024-04-01"},{"taxonomy":"tc_BasisPeriodEndDate","show":true,"answer":"2025-03-31"},
-                     {"taxonomy":"tc_AssessableProfitsAdjustedLossOfThePeriod","show":true,"answer":"100,000"}]
-                    """),
+            string basic = NewBasic.Replace(Ird, "TP123456").Replace("}]}", """},{"taxonomyId":"tc_PrivateCompany","show":true,"answer":"Yes"}]}""");
+            string root = TcWorkspace(basic,
                 ("partner.json", partners),
                 ("T/manualTag.json", manualTags),
-                ("T/editTagAttribute.json", $$"""[{"tagKey":"m1","currency":"HKD","scale":"0","decimals":"0","periodType":"duration","period":"{{Period}}","reverse":"false"}]"""),
-                ("T/duplicatetag.json", "[]"), ("T/allTaxonomyValue.json", "[]"),
-                ("T/mandtoryfield.json", """["tc_DepreciationAndAmortisation"]"""));
-            Workbook(root, "tc", "Tax computation", "Item|Amount", "Profit before taxation|1,234,567", "Adjustment|Depreciation added back");
+                ("T/editTagAttribute.json", $$"""
+                    [{"tagKey":"m1","currency":"HKD","scale":"0","decimals":"0","periodType":"duration","period":"{{Period}}","reverse":"false"},
+                     {"tagKey":"m3","currency":"HKD","scale":"0","decimals":"0","periodType":"duration","period":"2024/04/01 - 2024/12/31","reverse":"false"}]
+                    """));
+            Workbook(root, "tc", "Tax computation", "Item|Amount", "Profit before taxation|1,234,567", "Adjustment|Depreciation added back", "Profits to 31 December|900,000");
 
             string x = Generate("TC", root, "tc");
 
             AssertFact(x, "nonFraction", "ird_tc:ProfitLossBeforeTaxation", "1,234,567", Duration, "TP123456");
             AssertFact(x, "nonNumeric", "ird_tc:DescriptionOfAdjustment", "Depreciation added back", Duration, "TP123456");
+            AssertFact(x, "nonFraction", "ird_tc:AssessableProfitsAdjustedLossOfThePeriodHKD", "900,000",
+                "<xbrli:startDate>2024-04-01</xbrli:startDate><xbrli:endDate>2024-12-31</xbrli:endDate>", "TP123456"); // its edited period ends early
             AssertFact(x, "nonNumeric", "ird_tc:CompanyName", "ABC Limited", Duration, "TP123456");
             AssertFact(x, "nonNumeric", "ird_tc:NameOfAuditor", "XYZ CPA Limited", Duration, "TP123456");
+            AssertFact(x, "nonNumeric", "ird_tc:PrivateCompany", "是", Duration, "TP123456");
             AssertFact(x, "nonFraction", "ird_tc:AssessableProfitsAdjustedLossOfThePeriod", "100,000", Duration, "TP123456");
             AssertFact(x, "nonNumeric", "ird_tc:VersionOfProductionSoftware", "1.2.3", Duration, "TP123456");
             AssertFact(x, "nonFraction", "ird_tc:DepreciationAndAmortisation", "0", Duration, "TP123456");
@@ -131,9 +143,19 @@ namespace SpireDemo01.Tests
         }
 
         [Fact]
+        public void TC_runs_without_manual_tags()
+        {
+            string root = TcWorkspace(NewBasic, ("T/editTagAttribute.json", "[]"));
+            Workbook(root, "tc", "Tax computation", "Item|Amount");
+
+            AssertFact(Generate("TC", root, "tc"), "nonNumeric", "ird_tc:CompanyName", "ABC Limited", Duration);
+        }
+
+        [Fact]
         public void FSTemplate_writes_the_LuckySheet_values_and_tags_the_analysed_cells()
         {
             const string axis = "hkfrs-full_CarryingAmountAccumulatedDepreciationAmortisationAndImpairmentAndGrossCarryingAmountAxis";
+            const string Note = "hkfrs-full_DisclosureOfGeneralInformationAboutFinancialStatementsExplanatory";
             string root = Workspace(
                 ("new_basic.json", NewBasic),
                 ("T/analysis.json", $$"""
@@ -141,7 +163,9 @@ namespace SpireDemo01.Tests
                      {"sheetindex":0,"rowindex":1,"columnindex":1,"colstatus":3,"elementid":"hkfrs-full_Revenue","periodtype":0},
                      {"sheetindex":0,"rowindex":2,"columnindex":1,"colstatus":3,"elementid":"hkfrs-full_NameOfReportingEntityOrOtherMeansOfIdentification","periodtype":0},
                      {"sheetindex":0,"rowindex":3,"columnindex":1,"colstatus":3,"elementid":"hkfrs-full_PropertyPlantAndEquipment","periodtype":0,"heading":"822100",
-                      "isdimension":true,"axisMember":"{{axis}},hkfrs-full_GrossCarryingAmountMember|"}]
+                      "isdimension":true,"axisMember":"{{axis}},hkfrs-full_GrossCarryingAmountMember|"},
+                     {"sheetindex":0,"rowindex":4,"columnindex":1,"colstatus":3,"elementid":"{{Note}}","periodtype":-1,"axisMember":"{{axis}},hkfrs-full_CarryingAmountMember|"},
+                     {"sheetindex":1,"rowindex":0,"columnindex":0,"colstatus":3,"elementid":"hkfrs-full_ProfitLoss","periodtype":0}]
                     """),
                 ("T/fs.json", """
                     {"data":[{"name":"Statements","celldata":[{"r":0,"c":1,"v":{"v":"[name]","ct":{"fa":"General"}}},
@@ -150,7 +174,12 @@ namespace SpireDemo01.Tests
                     """),
                 ("T/duplicatetag.json", "[]"), ("T/allTaxonomyValue.json", "[]"),
                 ("T/mandtoryfield.json", """["hkfrs-full_Equity"]"""));
-            Workbook(root, "fs", "Statements", "Company|x", "Revenue|0", "Name of entity|x", "Property, plant and equipment at cost|0");
+            Workbook(root, "fs", "Statements", "Company|x", "Revenue|0", "Name of entity|x", "Property, plant and equipment at cost|0", "Last year|Incorporated in Hong Kong");
+            string book = Path.Combine(root, "templates", "f1", "fs_copy.xlsx");
+            var wb = new NPOI.XSSF.UserModel.XSSFWorkbook(new MemoryStream(File.ReadAllBytes(book)));
+            for (int page = 2; page <= 11; page++) // eleven pages: their html files are 1 to 11
+                wb.CreateSheet("Page " + page).CreateRow(0).CreateCell(0).SetCellValue(page + ",000");
+            TestHelpers.Save(wb, Path.GetDirectoryName(book), "fs_copy.xlsx");
 
             string x = Generate("FSTemplate", root, "fs");
 
@@ -159,8 +188,34 @@ namespace SpireDemo01.Tests
             AssertFact(x, "nonFraction", "hkfrs-full:PropertyPlantAndEquipment", "500000", Instant);
             Assert.Contains(">hkfrs-full:GrossCarryingAmountMember</xbrldi:explicitMember>", x);
             AssertFact(x, "nonFraction", "hkfrs-full:Equity", "0", Instant);
+            AssertFact(x, "nonNumeric", "hkfrs-full:DisclosureOfGeneralInformationAboutFinancialStatementsExplanatory", "Incorporated in Hong Kong",
+                "<xbrli:startDate>2023-04-01</xbrli:startDate><xbrli:endDate>2024-03-31</xbrli:endDate>");
+            AssertFact(x, "nonFraction", "hkfrs-full:ProfitLoss", "2,000", Duration); // the second page, not the tenth
             Assert.Matches(@"<td[^>]*>\s*ABC Limited\s*</td>", x); // the colstatus-4 cell: the generator writes each td's content on a line of its own
             Assert.Equal(NewBasic, Hidden(x, "basicinfo"));
+        }
+
+        /// <summary>FSTemplate on a workspace with the given fslist.data and analysis.json and one sheet holding 500000 in B1.</summary>
+        static string FsTemplate(string fslist, string analysis)
+        {
+            string root = Workspace(("fslist.data", fslist), ("new_basic.json", NewBasic), ("T/analysis.json", analysis), ("T/fs.json", """{"data":[]}"""),
+                ("T/duplicatetag.json", "[]"), ("T/allTaxonomyValue.json", "[]"), ("T/mandtoryfield.json", "[]"));
+            Workbook(root, "fs", "Statements", "Property, plant and equipment|500000");
+            return Generate("FSTemplate", root, "fs");
+        }
+
+        [Fact]
+        public void FSTemplate_names_SMEs_dimensions_and_runs_for_a_file_missing_from_the_list()
+        {
+            const string axis = "CarryingAmountAccumulatedDepreciationAmortisationAndImpairmentAndGrossCarryingAmountAxis";
+            string x = FsTemplate("""[{"id":"f1","taxonomyType":"fs_smes","scale":0,"templateId":"t1","taxonomy":"fs_smes"}]""", $$"""
+                [{"sheetindex":0,"rowindex":0,"columnindex":1,"colstatus":3,"elementid":"hkfrs-smes_PropertyPlantAndEquipment","periodtype":0,"heading":"822100",
+                  "isdimension":true,"axisMember":"hkfrs-smes_{{axis}},hkfrs-smes_GrossCarryingAmountMember|"}]
+                """);
+            AssertFact(x, "nonFraction", "ird_fs_pe:PropertyPlantAndEquipment", "500000", Instant);
+            Assert.Contains($"<xbrldi:explicitMember dimension=\"ird_fs_pe:{axis}\">ird_fs_pe:GrossCarryingAmountMember</xbrldi:explicitMember>", x);
+
+            Assert.Contains("\"fsTaxonomyType\":null", Hidden(FsTemplate("[]", "[]"), "filetype"));
         }
 
         /// <summary>The tagging files FSExcelTagging and FSTagging read, for an amount (k1), a text (k2) and a mandatory item.</summary>

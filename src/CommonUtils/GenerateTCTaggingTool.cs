@@ -75,7 +75,7 @@ namespace SpireDemo01.Utils
 
                 MaxDepth = 128
             };
-            List<ManualTagEntity> manualTagList = JsonConvert.DeserializeObject<List<ManualTagEntity>>(manualTagText, settings);
+            List<ManualTagEntity> manualTagList = JsonConvert.DeserializeObject<List<ManualTagEntity>>(manualTagText, settings) ?? new List<ManualTagEntity>();
 
 
             var duplicateTagText = File.ReadAllText(duplicateTagPath);
@@ -381,7 +381,7 @@ namespace SpireDemo01.Utils
                     }
                     else
                     {
-                        var existEntity = usedTypes.Where(a => a.Type != "num:perShareItemType" && a.Type != "num:percentItemType" && a.Type != "xbrli:pureItemType" && a.Type != "xbrli:decimalItemType").FirstOrDefault();
+                        var existEntity = usedTypes.Where(a => a.Type != "num:perShareItemType" && a.Type != "num:percentItemType" && a.Type != "xbrli:pureItemType" && a.Type != "xbrli:decimalItemType" && a.Type != "xbrli:sharesItemType" && a.Type != "num:areaItemType").FirstOrDefault();
                         if (existEntity == null)
                         {
                             usedTypes.Add(new TypeEntity
@@ -524,7 +524,7 @@ namespace SpireDemo01.Utils
                             {
                                 var startDateTemp = Convert.ToDateTime(dateStrArr[0].Trim());
                                 var endDateTemp = Convert.ToDateTime(dateStrArr[1].Trim());
-                                if (startDateTemp != start)
+                                if (startDateTemp != start || endDateTemp != end)
                                 {
                                     item.tempContentID = tempContentID;
                                     sw.WriteLine($"<xbrli:context id=\"{tempContentID}\"><xbrli:entity><xbrli:identifier scheme=\"http://www.ird.gov.hk\">{essential.tc_IRDFileNumber}</xbrli:identifier></xbrli:entity><xbrli:period><xbrli:startDate>{startDateTemp.ToString(format)}</xbrli:startDate><xbrli:endDate>{endDateTemp.ToString(format)}</xbrli:endDate></xbrli:period></xbrli:context>");
@@ -621,7 +621,7 @@ namespace SpireDemo01.Utils
                                     else
                                     {
 
-                                        if (tagInfo.Type == "num:percentItemType" || tagInfo.Type == "xbrli:pureItemType" || tagInfo.Type == "num:areaItemType" || tagInfo.Type == "num:sharesItemType" || tagInfo.Type == "xbrli:decimalItemType")
+                                        if (tagInfo.Type == "num:percentItemType" || tagInfo.Type == "xbrli:pureItemType" || tagInfo.Type == "num:areaItemType" || tagInfo.Type == "xbrli:sharesItemType" || tagInfo.Type == "xbrli:decimalItemType")
                                         {
                                             continue;
                                         }
@@ -1048,7 +1048,7 @@ namespace SpireDemo01.Utils
                                     sw.WriteLine("<div><table " + tableTag + ">");
                                 }
 
-                                HtmlNodeCollection trNodes = node.SelectNodes("//tr");
+                                HtmlNodeCollection trNodes = node.SelectNodes(".//tr");
                                 if (trNodes != null)
                                 {
                                     int currentTag = 0;
@@ -1056,7 +1056,7 @@ namespace SpireDemo01.Utils
                                     foreach (var trNode in trNodes)
                                     {
                                         sw.WriteLine("<tr>");
-                                        HtmlNodeCollection tdNodes = node.SelectNodes($"//tr[{trIndex}]/td");
+                                        HtmlNodeCollection tdNodes = node.SelectNodes($"(.//tr)[{trIndex}]/td");
                                         if (tdNodes != null)
                                         {
                                             var tdRealPostion = -1;
@@ -1188,7 +1188,7 @@ namespace SpireDemo01.Utils
                                                                 var relatedTagEntity = taxonomyList.Tags.Where(a => a.TagIdentifier == relatedTaxonomy.elementid).FirstOrDefault();
                                                                 if (relatedTagEntity != null)
                                                                 {
-                                                                    var relatedText = GetiXbrlResult(relatedTagEntity, dic, tdInnerHtml, innerText, count1, currentTag, tdRealPostion, startCount, editTagList, allTemplateTag, usedTypes, curTaxonomy.ukey, false, "", curValue);
+                                                                    var relatedText = GetiXbrlResult(relatedTagEntity, dic, tdInnerHtml, innerText, count1, currentTag, tdRealPostion, startCount, editTagList, allTemplateTag, usedTypes, relatedTaxonomy.ukey, false, "", curValue);
                                                                     innerText = innerText.Replace("[valueholder]", relatedText);
                                                                 }
                                                             }

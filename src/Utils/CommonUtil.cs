@@ -25,7 +25,7 @@ public static class CommonUtil
             if (value.Contains("1")
                 || value.Contains("true")
                 || value.Contains("yes")
-                || value.Contains("T")
+                || value == "t"
                 || value == "disclaimer of opinion"
                 || value == "adverse opinion")
             {
@@ -49,7 +49,7 @@ public static class CommonUtil
         {
             if (value.Contains("1")
                 || value.Contains("true")
-                || value.Contains("yes")
+                || value.ToLower().Contains("yes")
                 || value.Contains("T")
                 || value == "Disclaimer of opinion"
                 || value == "Adverse opinion")

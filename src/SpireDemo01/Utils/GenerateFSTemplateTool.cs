@@ -590,7 +590,7 @@ namespace SpireDemo01.Utils
 
                 sw.WriteLine("<title>" + essential.tc_CompanyName.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;") + " - Financial Statements</title>");
                 //css style begin
-                var fileList = dir.GetFiles().OrderBy(x => x.Name).ToList();
+                var fileList = dir.GetFiles().OrderBy(x => Convert.ToInt16(x.Name.Replace(".html", ""))).ToList();
                 foreach (var file in fileList)
                 {
                     using (Stream stream = new FileStream(file.FullName, FileMode.Open))
@@ -852,7 +852,7 @@ namespace SpireDemo01.Utils
                 sw.WriteLine("</ix:resources>");
                 sw.WriteLine("</ix:header></div>");
                 int sheetindex = 0;
-                var allFileList = dir.GetFiles().OrderBy(x => x.Name).ToList();
+                var allFileList = dir.GetFiles().OrderBy(x => Convert.ToInt16(x.Name.Replace(".html", ""))).ToList();
                 foreach (var file in allFileList)
                 {
                     List<RowspanEntity> rowspan_list = new List<RowspanEntity>();
@@ -898,7 +898,7 @@ namespace SpireDemo01.Utils
                                 {
                                     sw.WriteLine("<div><table " + curStyle + ">");
                                 }
-                                var tabChildNodeList = item.SelectNodes("//tr");
+                                var tabChildNodeList = item.SelectNodes(".//tr");
                                 if (tabChildNodeList != null)
                                 {
                                     var rownumber = 0;
@@ -906,7 +906,7 @@ namespace SpireDemo01.Utils
                                     foreach (var row in tabChildNodeList)
                                     {
                                         sw.WriteLine("<tr>");
-                                        var tdChildNodeList = item.SelectNodes($"//tr[{rowCount}]/td");
+                                        var tdChildNodeList = item.SelectNodes($"(.//tr)[{rowCount}]/td");
                                         if (tdChildNodeList != null)
                                         {
                                             int tdRealPostion = -1;
@@ -1103,17 +1103,17 @@ namespace SpireDemo01.Utils
                                                                         var curTd = tdText.Replace("%", "").Trim();
                                                                         if (replaceStr.Contains("-"))
                                                                         {
-                                                                            curXBRL = $"<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.ContentID}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Replace("-", "").Trim()}</ix:nonFraction>%</span>";
+                                                                            curXBRL = $"<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Replace("-", "").Trim()}</ix:nonFraction>%</span>";
                                                                         }
                                                                         else if (curTd.Contains("(") && curTd.Contains(")"))
                                                                         {
 
                                                                             curTd = curTd.Replace("(", "").Replace(")", "").Trim();
-                                                                            curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.ContentID}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{curTd}</ix:nonFraction>%)</span>";
+                                                                            curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{curTd}</ix:nonFraction>%)</span>";
                                                                         }
                                                                         else
 
-                                                                            curXBRL = $"<span><ix:nonFraction contextRef=\"{curPriodType.ContentID}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Trim()}</ix:nonFraction>%</span>";
+                                                                            curXBRL = $"<span><ix:nonFraction contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Trim()}</ix:nonFraction>%</span>";
                                                                     }
                                                                     else
                                                                     {
@@ -1122,16 +1122,16 @@ namespace SpireDemo01.Utils
                                                                             if (replaceStr.Contains("-"))
                                                                             {
                                                                                 replaceStr = replaceStr.Replace("-", "");
-                                                                                curXBRL = $"<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.ContentID}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction></span>";
+                                                                                curXBRL = $"<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction></span>";
                                                                             }
                                                                             else if (replaceStr.Contains("(") && replaceStr.Contains(")"))
                                                                             {
                                                                                 replaceStr = replaceStr.Replace("(", "").Replace(")", "").Trim();
-                                                                                curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.ContentID}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction>)</span>";
+                                                                                curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction>)</span>";
                                                                             }
                                                                             else
                                                                             {
-                                                                                curXBRL = $"<span><ix:nonFraction contextRef=\"{curPriodType.ContentID}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction></span>";
+                                                                                curXBRL = $"<span><ix:nonFraction contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction></span>";
                                                                             }
                                                                         }
                                                                         catch (Exception)
@@ -1157,7 +1157,7 @@ namespace SpireDemo01.Utils
                                                                                 tempStr = "false";
                                                                             }
 
-                                                                            curXBRL = $"<span><ix:nonNumeric contextRef=\"{curPriodType.ContentID}\" name=\"{tagname}\" format=\"ixt:fixed-{tempStr}\" id=\"{domName}\">{enumValue}</ix:nonNumeric></span>";
+                                                                            curXBRL = $"<span><ix:nonNumeric contextRef=\"{curContextRefId}\" name=\"{tagname}\" format=\"ixt:fixed-{tempStr}\" id=\"{domName}\">{enumValue}</ix:nonNumeric></span>";
 
                                                                         }
                                                                         else if (curType == "durationItemType")
@@ -1167,7 +1167,7 @@ namespace SpireDemo01.Utils
                                                                         else
                                                                         {
                                                                             enumValue = getMergeContentXBRL(td.ChildNodes);
-                                                                            curXBRL = $"<span><ix:nonNumeric contextRef=\"{curPriodType.ContentID}\" name=\"{tagname}\" id=\"{domName}\">{enumValue}</ix:nonNumeric></span>";
+                                                                            curXBRL = $"<span><ix:nonNumeric contextRef=\"{curContextRefId}\" name=\"{tagname}\" id=\"{domName}\">{enumValue}</ix:nonNumeric></span>";
                                                                         }
                                                                     }
                                                                     else
@@ -1268,7 +1268,7 @@ namespace SpireDemo01.Utils
                 template.templateId = templateID;
                 template.language = "zh";
                 template.irdnumber = essential.tc_IRDFileNumber;
-                template.fsTaxonomyType = curTemp.taxonomy;
+                template.fsTaxonomyType = curTemp?.taxonomy;
                 var resultList = JsonConvert.SerializeObject(template);
                 var templateDataList = JsonConvert.SerializeObject(total_excel_values);
 
@@ -1348,7 +1348,7 @@ namespace SpireDemo01.Utils
         {
             if (string.IsNullOrEmpty(axisMember))
                 return "";
-            return axisMember.Replace("hkfrs-full_", "").Replace("hkfrs_pe_", "");
+            return axisMember.Replace("hkfrs-full_", "").Replace("hkfrs-smes_", "").Replace("hkfrs_pe_", "");
         }
 
         private static string getMergeContentXBRL(HtmlNodeCollection list)
