@@ -198,6 +198,14 @@ namespace SpireDemo01.Tests
             Assert.Contains("\"irdnumber\":\"12345678\"", Hidden(x, "filetype"));
         }
 
+        /// <summary>Runs the generator again with no fslist.data record for the file: the output is still written whole, filetype block last.</summary>
+        static void AssertWrittenWithoutRecord(string root, string command)
+        {
+            Write(root, "fslist.data", "[]");
+            File.Delete(Path.Combine(root, "out", "out.xhtml"));
+            Assert.Contains("\"irdnumber\":\"12345678\"", Hidden(Generate(command, root, "fs"), "filetype"));
+        }
+
         [Fact]
         public void FSExcelTagging_turns_the_tagged_Excel_template_into_the_English_FS_document()
         {
@@ -210,6 +218,7 @@ namespace SpireDemo01.Tests
             TagTemplate(root);
 
             AssertFsTagging(Generate("FSExcelTagging", root, "fs"), Essential);
+            AssertWrittenWithoutRecord(root, "FSExcelTagging");
         }
 
         [Fact]
@@ -231,6 +240,7 @@ namespace SpireDemo01.Tests
             string x = Generate("FSTagging", root, "fs");
             AssertFsTagging(x, NewBasic);
             Assert.Contains("<img src=\"data:image/png;base64,", x);
+            AssertWrittenWithoutRecord(root, "FSTagging");
         }
     }
 }

@@ -12,6 +12,7 @@ public static class GenerateFSTaggingTool
 {
     public static void ConvertTaggingToolFsToXHtml(string[] args, Dictionary<string, string> dic, string fileId, string tType, string tempName, string packageName, string resourcePath,string templateID)
     {
+        string createdFile = null;
         try
         {
             string safeDirectory = args[1].Trim();
@@ -221,7 +222,7 @@ public static class GenerateFSTaggingTool
             List<PeriodInfo> periodInfoList = new List<PeriodInfo>();
             foreach (var item in allTaxonomyValueDtos)
             {
-                var curPeriodInfo = periodInfoList.Where(a => a.period == item.periodtype).FirstOrDefault();
+                var curPeriodInfo = periodInfoList.Where(a => a.period == item.periodtype && a.axisMember == item.axisMemberInfo).FirstOrDefault();
                 if(curPeriodInfo == null)
                 {
                     PeriodInfo periodInfo = new PeriodInfo();
@@ -263,6 +264,7 @@ public static class GenerateFSTaggingTool
             string xhtmlName = System.IO.Path.Join(savePath, newPackageName);//xhtml的名称
             using (FileStream file = new FileStream(xhtmlName, FileMode.CreateNew, FileAccess.Write))
             {
+                createdFile = xhtmlName;
                 StreamWriter writer = new StreamWriter(file);
                 string publishDate = CommonConstant.GetPublishDate(taxomonyMetadata);
 
@@ -1559,7 +1561,7 @@ public static class GenerateFSTaggingTool
                 basicInfoObj.templateId = templateID;
                 basicInfoObj.language = "zh";
                 basicInfoObj.irdnumber = allEntity.tc_IRDFileNumber;
-                basicInfoObj.fsTaxonomyType = entity.taxonomy;
+                basicInfoObj.fsTaxonomyType = entity?.taxonomy;
                 var basicInfoObjString = JsonConvert.SerializeObject(basicInfoObj);
                 writer.WriteLine("<div id='defaultZeroSet' class='defaultZeroSet' style='display:none'>");
                 foreach (var item in allMandatoryValues)
@@ -1595,9 +1597,13 @@ public static class GenerateFSTaggingTool
                 writer.Flush();
             }
         }
-        catch (Exception ex)
+        catch (Exception)
         {
-            Console.WriteLine(ex.Message);
+            if (createdFile != null)
+            {
+                File.Delete(createdFile);
+            }
+            throw;
         }
     }
 
@@ -1960,7 +1966,7 @@ public static class GenerateFSTaggingTool
                 {
                     if(curEditTagUtilValue != null)
                     {
-                        var curDateFormat = curEditTagUtilValue.dateFormat.Trim();
+                        var curDateFormat = curEditTagUtilValue.dateFormat?.Trim();
                         if(curDateFormat == "mmmm dd, yyyy")
                         {
                             tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-monthname-day-year-en\">{curInnerHtml}</ix:nonNumeric></span>{lastIndex}";
@@ -2045,11 +2051,11 @@ public static class GenerateFSTaggingTool
                             var curV = "";
                             if(curInnerHtml.Contains("ix:nonfraction"))
                             {
-                                curV = curInnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                curV = curInnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                 var curChildP = tempNode.ChildNodes.Where(a=>a.Name == "p").FirstOrDefault();
                                 if(curChildP != null && tempNode.ChildNodes.Count == 1)
                                 {
-                                    curV = curChildP.InnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                    curV = curChildP.InnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                     if (curReverse)
                                     {
                                         tempNode.InnerHtml = $"{firstIndex}<p>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{lastIndex}";
@@ -2100,7 +2106,7 @@ public static class GenerateFSTaggingTool
                                     var curChildP = tempNode.ChildNodes.Where(a => a.Name == "p").FirstOrDefault();
                                     if (curChildP != null && tempNode.ChildNodes.Count == 1)
                                     {
-                                        curV = curChildP.InnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                        curV = curChildP.InnerHtml.Replace("-<ix", "<ix").Trim();
                                         if(curReverse)
                                         {
                                             tempNode.InnerHtml = $"{firstIndex}<p>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{lastIndex}";
@@ -2242,11 +2248,11 @@ public static class GenerateFSTaggingTool
                             {
                                 if(curInnerHtml.Contains("ix:nonfraction"))
                                 {
-                                    curV = curInnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                    curV = curInnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                     var curChildP = tempNode.ChildNodes.Where(a => a.Name == "p").FirstOrDefault();
                                     if (curChildP != null && tempNode.ChildNodes.Count == 1)
                                     {
-                                        curV = curChildP.InnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                        curV = curChildP.InnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                         tempNode.InnerHtml = $"{firstIndex}<p>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{lastIndex}";
 
                                     }
@@ -2319,11 +2325,11 @@ public static class GenerateFSTaggingTool
                             {
                                 if(curInnerHtml.Contains("ix:nonfraction"))
                                 {
-                                    curV = curInnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                    curV = curInnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                     var curChildP = tempNode.ChildNodes.Where(a => a.Name == "p").FirstOrDefault();
                                     if (curChildP != null && tempNode.ChildNodes.Count == 1)
                                     {
-                                        curV = curChildP.InnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                        curV = curChildP.InnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                         tempNode.InnerHtml = $"{firstIndex}<p>(<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{lastIndex}";
 
                                     }
@@ -2530,7 +2536,7 @@ public static class GenerateFSTaggingTool
                 {
                     if(curEditTagUtilValue != null)
                     {
-                        var curDateFormat = curEditTagUtilValue.dateFormat.Trim();
+                        var curDateFormat = curEditTagUtilValue.dateFormat?.Trim();
                         if(curDateFormat == "mmmm dd, yyyy")
                         {
                             if(needSpan)tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-monthname-day-year-en\">{curInnerValue}</ix:nonNumeric></span>{lastIndex}";

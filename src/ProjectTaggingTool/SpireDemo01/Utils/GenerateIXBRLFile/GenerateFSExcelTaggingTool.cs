@@ -29,6 +29,7 @@ namespace SpireDemo01.Utils
         /// <param name="fileId"></param>
         public static void ConvertTaggingToolFsToXHtml(string[] args, Dictionary<string, string> dic, string fileId, string tType, string tempName, string packageName, string resourcePath, string templateID)
         {
+            string createdFile = null;
             try
             {
                 var folder = args[1].Trim();
@@ -262,7 +263,7 @@ namespace SpireDemo01.Utils
                 foreach (var item in allTaxonomyValue)
                 {
                     var periodtype = item.periodtype;
-                    var currentPeriod = periodInfoList.Where(a => a.period == periodtype).FirstOrDefault();
+                    var currentPeriod = periodInfoList.Where(a => a.period == periodtype && a.axisMember == item.axisMemberInfo).FirstOrDefault();
                     if (currentPeriod == null)
                     {
                         var ckvalue = new PeriodInfo();
@@ -304,6 +305,7 @@ namespace SpireDemo01.Utils
                 var outputFilePath = Path.Join(htmlFolderPath, packageName);
                 using (FileStream outputStream = new FileStream(outputFilePath, FileMode.CreateNew, FileAccess.Write))
                 {
+                    createdFile = outputFilePath;
                     StreamWriter sw = new StreamWriter(outputStream);
 
                     string meta_taxonomy = CommonConstant.taxonomyDic[year];
@@ -1748,7 +1750,7 @@ namespace SpireDemo01.Utils
                     rolloverBasic.language = "en";
                     rolloverBasic.irdnumber = basicinfo.tc_IRDFileNumber;
                     rolloverBasic.isFsExcel = "1";
-                    rolloverBasic.fsTaxonomyType = re.taxonomy;
+                    rolloverBasic.fsTaxonomyType = re?.taxonomy;
                     var tempfiletype = rolloverBasic;
                     var json_tempFileType = JsonConvert.SerializeObject(tempfiletype);
 
@@ -1786,9 +1788,13 @@ namespace SpireDemo01.Utils
                 }
    
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                Console.WriteLine(e.Message);
+                if (createdFile != null)
+                {
+                    File.Delete(createdFile);
+                }
+                throw;
             }
 
         
@@ -2179,7 +2185,7 @@ namespace SpireDemo01.Utils
                     {
                         if (editAttribute != null)
                         {
-                            var selectDateFormat = editAttribute.dateFormat.Trim();
+                            var selectDateFormat = editAttribute.dateFormat?.Trim();
                             if (selectDateFormat == "mmmm dd, yyyy")
                             {
                                 tempNode.InnerHtml = $"{curFormatStr}<span><ix:nonNumeric contextRef=\"{curPriodID}\" name=\"{propName}\" id=\"{hiddenId}\" format=\"ixt:date-monthname-day-year-en\">{htmlValue}</ix:nonNumeric></span>{curEndFormatStr}";
@@ -2263,11 +2269,11 @@ namespace SpireDemo01.Utils
                             {
                                 if (HtmlText.Contains("ix:nonfraction"))
                                 {
-                                    var c = HtmlText.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                    var c = HtmlText.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                     var pp_HTML = tempNode.ChildNodes.Where(a => a.Name == "p").FirstOrDefault();
                                     if (pp_HTML != null && tempNode.ChildNodes.Count == 1)
                                     {
-                                        c = pp_HTML.InnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                        c = pp_HTML.InnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                         if (reverse)
                                         {
                                             tempNode.InnerHtml = $"{curFormatStr}<p>(<ix:nonFraction contextRef=\"{curPriodID}\" unitRef=\"{unitRef}\" name=\"{propName}\" id=\"{hiddenId}\" scale='{curScale}' decimals='{formatDecimal}' format=\"ixt:num-dot-decimal\">{c}</ix:nonFraction>)</p>{curEndFormatStr}";
@@ -2313,7 +2319,7 @@ namespace SpireDemo01.Utils
                                         var pp_HTML = tempNode.ChildNodes.Where(a => a.Name == "p").FirstOrDefault();
                                         if (pp_HTML != null && tempNode.ChildNodes.Count == 1)
                                         {
-                                            c = pp_HTML.InnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                            c = pp_HTML.InnerHtml.Replace("-<ix", "<ix").Trim();
                                             if (reverse)
                                             {
                                                 tempNode.InnerHtml = $"{curFormatStr}<p>-<ix:nonFraction contextRef=\"{curPriodID}\" unitRef=\"{unitRef}\" name=\"{propName}\" id=\"{hiddenId}\" scale='{curScale}' decimals='{formatDecimal}' format=\"ixt:num-dot-decimal\">{c}</ix:nonFraction></p>{curEndFormatStr}";
@@ -2446,11 +2452,11 @@ namespace SpireDemo01.Utils
                                 {
                                     if (HtmlText.Contains("ix:nonfraction"))
                                     {
-                                        c = HtmlText.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                        c = HtmlText.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                         var pp_HTML = tempNode.ChildNodes.Where(a => a.Name == "p").FirstOrDefault();
                                         if (pp_HTML != null && tempNode.ChildNodes.Count == 1)
                                         {
-                                            c = pp_HTML.InnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                            c = pp_HTML.InnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                             tempNode.InnerHtml = $"{curFormatStr}<p>(<ix:nonFraction contextRef=\"{curPriodID}\" unitRef=\"{unitRef}\" name=\"{propName}\" id=\"{hiddenId}\" scale='-2' decimals='{formatDecimal}' format=\"ixt:num-dot-decimal\">{c}</ix:nonFraction>)</p>{curEndFormatStr}";
                                         }
                                         else
@@ -2519,11 +2525,11 @@ namespace SpireDemo01.Utils
                                 {
                                     if (HtmlText.Contains("ix:nonfraction"))
                                     {
-                                        c = HtmlText.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                        c = HtmlText.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                         var pp_HTML = tempNode.ChildNodes.Where(a => a.Name == "p").FirstOrDefault();
                                         if (pp_HTML != null && tempNode.ChildNodes.Count == 1)
                                         {
-                                            c = pp_HTML.InnerHtml.Replace("(<ix", "<ix").Replace("nonFraction>)", "nonFraction>").Trim();
+                                            c = pp_HTML.InnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                             tempNode.InnerHtml = $"{curFormatStr}<p>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodID}\" unitRef=\"{unitRef}\" name=\"{propName}\" id=\"{hiddenId}\" scale='-2' decimals='{formatDecimal}' format=\"ixt:num-dot-decimal\">{c}</ix:nonFraction>)</p>{curEndFormatStr}";
                                         }
                                         else
@@ -2737,7 +2743,7 @@ namespace SpireDemo01.Utils
                     {
                         if (editAttribute != null)
                         {
-                            var selectDateFormat = editAttribute.dateFormat.Trim();
+                            var selectDateFormat = editAttribute.dateFormat?.Trim();
                             if (selectDateFormat == "mmmm dd, yyyy")
                             {
                                 if (needSpan)
