@@ -236,5 +236,39 @@ namespace SpireDemo01.Tests
             Assert.Equal("Other", Text(sheet, 3, 0));
             Assert.Equal("A5:D5", Assert.Single(sheet.MergedRegions).FormatAsString());
         }
+
+        [Fact]
+        public void VersionControl_InsertsMinusRowBeforeWritingItsCells()
+        {
+            File.Move(Book(("Profit", new[] { "a|b|c", "|f|g" })), Path.Combine(dir, "key_copy.xlsx"));
+            File.WriteAllText(Path.Combine(dir, "analysis.json"), "[]");
+            File.WriteAllText(Path.Combine(dir, "key.json"), """
+                {"data":[{"name":"Profit","celldata":[
+                 {"r":1,"c":0,"v":{"v":"Other"}},{"r":1,"c":1,"v":{"v":"[ - ]"}},{"r":1,"c":2,"v":{"v":"Item"}},{"r":2,"c":1,"v":{"v":"f"}}]}]}
+                """);
+
+            Assert.Equal("", TestHelpers.Run("versionControl", dir, dir, "key", "out.html"));
+
+            ISheet sheet = Open(Path.Combine(dir, "key_copy.xlsx")).GetSheetAt(0);
+            Assert.Equal(new[] { "a|b|c", "Other|[ - ]|Item", "|f|g" }, Enumerable.Range(0, 3).Select(r => $"{Text(sheet, r, 0)}|{Text(sheet, r, 1)}|{Text(sheet, r, 2)}"));
+        }
+
+        [Fact]
+        public void VersionControl_PlusRowWithoutLabelTakesPositionFromRowAbove()
+        {
+            File.Move(Book(("Profit", new[] { "|Income", "|[+]|Sales|1" })), Path.Combine(dir, "key_copy.xlsx"));
+            File.WriteAllText(Path.Combine(dir, "analysis.json"), """[{"sheetindex":0,"rowindex":1,"columnindex":3,"colstatus":1,"startPos":3,"endPos":3}]""");
+            File.WriteAllText(Path.Combine(dir, "key.json"), """
+                {"data":[{"name":"Profit","celldata":[
+                 {"r":0,"c":0},{"r":0,"c":1,"v":{"v":"Income"}},
+                 {"r":1,"c":0},{"r":1,"c":1,"v":{"v":"[+]"}},{"r":1,"c":2,"v":{"v":"Sales"}},{"r":1,"c":3,"v":{"v":"1"}}]}]}
+                """);
+
+            Assert.Equal("", TestHelpers.Run("versionControl", dir, dir, "key", "out.html"));
+
+            string html = File.ReadAllText(Path.Combine(dir, "out.html"));
+            var row = Assert.Single(JArray.Parse(CalleniaSecurity.DecryptByAES(System.Text.RegularExpressions.Regex.Match(html, "<div id='insertRows'[^>]*>([^<]*)</div>").Groups[1].Value)));
+            Assert.Equal("Income,0", $"{row["position"]},{row["useSiged"]}");
+        }
     }
 }

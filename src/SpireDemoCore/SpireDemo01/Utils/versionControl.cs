@@ -61,9 +61,16 @@ namespace SpireDemo01.Utils
                         continue;
                     }
 
+                    var minusMarkerRows = sheetData.Celldata.Where(m => GetCellText(m) == "[ - ]").Select(m => m.r).ToList();
                     for (int index = 0; index < sheetData.Celldata.Count; index++)
                     {
                         LuckySheetCelData cell = sheetData.Celldata[index];
+                        if (minusMarkerRows.Contains(cell.r) && !minusRows.Contains(cell.r))
+                        {
+                            // the row goes in before any of its cells is written: one written before the marker would go down with the row the insert pushes
+                            minusRows.Add(cell.r);
+                            sheet.InsertRow(cell.r + 1);
+                        }
                         if (cell.v == null)
                         {
                             continue;
@@ -97,12 +104,6 @@ namespace SpireDemo01.Utils
 
                         if (text == "[ - ]")
                         {
-                            if (!minusRows.Contains(cell.r))
-                            {
-                                minusRows.Add(cell.r);
-                            }
-                            sheet.InsertRow(cell.r + 1);
-
                             var rowCells = sheetData.Celldata.Where(m => m.r == cell.r).ToList();
                             if (rowCells.Count > 0)
                             {
@@ -116,8 +117,8 @@ namespace SpireDemo01.Utils
                                 insertRow.key = keyCell.v != null ? keyCell.v.v : "";
                                 if (sheetIndex == 4 || sheetIndex == 5)
                                 {
-                                    var cfCell = sheetData.Celldata[index + 10];
-                                    insertRow.cfValue = cfCell.v != null ? cfCell.v.v : "";
+                                    var cfCell = sheetData.Celldata.ElementAtOrDefault(index + 10);
+                                    insertRow.cfValue = cfCell?.v != null ? cfCell.v.v : "";
                                 }
 
                                 var subItems = BuildSubItems(rowCells, keyCell, analysisList, sheetIndex);
@@ -148,7 +149,7 @@ namespace SpireDemo01.Utils
                                 };
                                 var keyCell = sheetData.Celldata[index + 1];
                                 insertRow.key = keyCell.v != null ? keyCell.v.v : "";
-                                insertRow.position = sheetData.Celldata[index - 1].v.v;
+                                insertRow.position = index > 0 && sheetData.Celldata[index - 1].v != null ? sheetData.Celldata[index - 1].v.v : "";
                                 if (string.IsNullOrEmpty(insertRow.position))
                                 {
                                     insertRow.position = getPostionName(cell.r, sheetData.Celldata);
@@ -156,8 +157,8 @@ namespace SpireDemo01.Utils
                                 }
                                 if (sheetIndex == 4 || sheetIndex == 5)
                                 {
-                                    var cfCell = sheetData.Celldata[index + 10];
-                                    insertRow.cfValue = cfCell.v != null ? cfCell.v.v : "";
+                                    var cfCell = sheetData.Celldata.ElementAtOrDefault(index + 10);
+                                    insertRow.cfValue = cfCell?.v != null ? cfCell.v.v : "";
                                 }
 
                                 var subItems = BuildSubItems(rowCells, keyCell, analysisList, sheetIndex);
@@ -332,11 +333,11 @@ namespace SpireDemo01.Utils
             for (int i = row - 1; i >= 0; i--)
             {
                 var rowCells = celldata.Where(a => a.r == i).ToList();
-                var filledCell = rowCells.FirstOrDefault(a => !string.IsNullOrEmpty(a.v.v)
-                    || a.v.ct != null && a.v.ct.s != null && a.v.ct.s.Count > 0 && !string.IsNullOrEmpty(a.v.ct.s[0].v));
+                var filledCell = rowCells.FirstOrDefault(a => a.v != null && (!string.IsNullOrEmpty(a.v.v)
+                    || a.v.ct != null && a.v.ct.s != null && a.v.ct.s.Count > 0 && !string.IsNullOrEmpty(a.v.ct.s[0].v)));
                 if (filledCell != null)
                 {
-                    if (filledCell.v.v != null)
+                    if (!string.IsNullOrEmpty(filledCell.v.v))
                     {
                         position = filledCell.v.v;
                     }
