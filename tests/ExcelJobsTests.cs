@@ -80,7 +80,7 @@ namespace SpireDemo01.Tests
         [Fact]
         public void AnalysisMerge_PrintsSheetsWithPlusCellAndTheirMergeWidth()
         {
-            var wb = Open(Book(("None", Wide.Skip(2).Concat(Wide.Take(1)).ToArray()), ("Plus", Wide)));
+            var wb = Open(Book(("None", Wide.Skip(2).Concat(Wide.Take(1)).ToArray()), ("Plus", Wide), ("Narrow", new[] { "a|b|c" })));
             wb.GetSheetAt(1).AddMergedRegion(new CellRangeAddress(2, 2, 2, 4));
             string book = TestHelpers.Save(wb, dir, "book.xlsx");
 

@@ -52,8 +52,8 @@ namespace SpireDemo01
 
         static void UpdateCellValue(string sourcreFile,string jsonFile)
         {
-            Workbook workbook = new Workbook();
-            workbook.LoadFromFile(sourcreFile, jsonFile);
+            using Workbook workbook = new Workbook();
+            workbook.LoadFromFile(sourcreFile);
 
             string jsonString = File.ReadAllText(jsonFile);
             List<ExcelCell> cells = JsonConvert.DeserializeObject<List<ExcelCell>>(jsonString);
@@ -109,7 +109,7 @@ namespace SpireDemo01
         }
         public static void Remove()
         {
-            Workbook workbook = new Workbook();
+            using Workbook workbook = new Workbook();
             workbook.LoadFromFile("test.xlsx");
 
             WorksheetsCollection sheets = workbook.Worksheets;
@@ -120,7 +120,7 @@ namespace SpireDemo01
         public static string AnalysisMerge(string[] args)
         {
             string excelFile = args[1];
-            Workbook workbook = new Workbook();
+            using Workbook workbook = new Workbook();
             workbook.LoadFromFile(excelFile);
 
             var sheets = workbook.Worksheets;
@@ -150,7 +150,7 @@ namespace SpireDemo01
         private static int GetColIndex(Worksheet sheet)
         {
             int rows = sheet.Rows.Length > 100 ? 100 : sheet.Rows.Length;
-            for (int c = 0; c < 10; c++)
+            for (int c = 0; c < 10 && c < sheet.Columns.Length; c++)
             {
                 for (int r = 0; r < rows; r++)
                 {

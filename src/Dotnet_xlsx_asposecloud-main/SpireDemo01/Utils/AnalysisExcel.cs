@@ -18,7 +18,7 @@ namespace SpireDemo01.Utils
         public static void DeleteHideOrGroupRowOrColumn(string filePath)
         {
             //实例化Excel类
-            Workbook workbook = new Workbook();
+            using Workbook workbook = new Workbook();
             //加载测试文件
             workbook.LoadFromFile(filePath);
             for (int i = 0; i < workbook.Worksheets.Count; i++)

@@ -51,7 +51,7 @@ namespace SpireDemo01.Model
                 return 0;
             }
 
-            return template.MergeCounts.FirstOrDefault(mc => mc.SheetIndex == idx).MergeCount;
+            return template.MergeCounts.FirstOrDefault(mc => mc.SheetIndex == idx)?.MergeCount ?? 0;
         }
     }
 }
