@@ -167,6 +167,7 @@ public static class AnalysisWord
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+                return;
             }
 
             using (var fs = new FileStream(templatePath, FileMode.Create, FileAccess.Write))

@@ -121,12 +121,13 @@ public static class AnaliseFsExcel
                 {
                     try
                     {
-                        workbook.LoadFromFile(fileExcelFullPath_excel, ExcelVersion.Version97to2003);
+                        workbook.LoadFromFile(fileExcelFullPath_excel, ExcelVersion.Version2007);
                         fileExcelFullPath = fileExcelFullPath_excel.Replace(".XLSX", ".xlsx");
                         workbook.SaveToFile(fileExcelFullPath, ExcelVersion.Version2016);
                     }
                     catch (Exception ex)
                     {
+                        throw;
                     }
                 }
             }
@@ -142,6 +143,7 @@ public static class AnaliseFsExcel
                     }
                     catch (Exception ex)
                     {
+                        throw;
                     }
                 }
             }
@@ -157,6 +159,7 @@ public static class AnaliseFsExcel
                     }
                     catch (Exception ex)
                     {
+                        throw;
                     }
                 }
             }
@@ -215,7 +218,7 @@ public static class AnaliseFsExcel
         }
         catch (Exception ex)
         {
-            Console.Write("pic type is not support");
+            Console.Write(ex.Message);
             return;
         }
         var fileTemplatePath = Path.Join(outputPath, "template.html");
@@ -239,8 +242,8 @@ public static class AnaliseFsExcel
                     CellRange[] customWidthColumnRange = worksheet.Columns;
                     foreach (var nameScope in customWidthColumnRange)
                     {
-                        var customColumnWidth = worksheet.Columns[nameScope.Column - 1].ColumnWidth;
-                        worksheet.Columns[nameScope.Column-1].ColumnWidth = customColumnWidth+2;
+                        var customColumnWidth = nameScope.ColumnWidth;
+                        nameScope.ColumnWidth = customColumnWidth+2;
                     }
                     var  htmlTempFullPath = Path.Join(htmlNewFullPath, (index+1) + ".html");
                     worksheet.SaveToHtml(htmlTempFullPath, htmlOption);
@@ -249,11 +252,12 @@ public static class AnaliseFsExcel
             catch (Exception ex)
             {
                 Console.Write(ex.Message);
+                return;
             }
         }
 
         DirectoryInfo htmlNewDirectory = new DirectoryInfo(htmlNewFullPath);
-        using (FileStream fileStream = new FileStream(fileTemplatePath, FileMode.CreateNew, FileAccess.Write))
+        using (FileStream fileStream = new FileStream(fileTemplatePath, FileMode.Create, FileAccess.Write))
         {
             StreamWriter sw = new StreamWriter(fileStream);
             sw.WriteLine(
