@@ -233,24 +233,9 @@ namespace SpireDemo01.Tests
             ISheet sheet = Open(Path.Combine(dir, "key_copy.xlsx")).GetSheetAt(0);
             Assert.Equal(1000, sheet.GetRow(1).GetCell(3).NumericCellValue);
             Assert.Equal("5.5罐", Text(sheet, 2, 3));
+            Assert.Equal("Other", Text(sheet, 2, 0)); // written after the row goes in, not pushed down with the row below
             Assert.Equal("Other", Text(sheet, 3, 0));
             Assert.Equal("A5:D5", Assert.Single(sheet.MergedRegions).FormatAsString());
-        }
-
-        [Fact]
-        public void VersionControl_InsertsMinusRowBeforeWritingItsCells()
-        {
-            File.Move(Book(("Profit", new[] { "a|b|c", "|f|g" })), Path.Combine(dir, "key_copy.xlsx"));
-            File.WriteAllText(Path.Combine(dir, "analysis.json"), "[]");
-            File.WriteAllText(Path.Combine(dir, "key.json"), """
-                {"data":[{"name":"Profit","celldata":[
-                 {"r":1,"c":0,"v":{"v":"Other"}},{"r":1,"c":1,"v":{"v":"[ - ]"}},{"r":1,"c":2,"v":{"v":"Item"}},{"r":2,"c":1,"v":{"v":"f"}}]}]}
-                """);
-
-            Assert.Equal("", TestHelpers.Run("versionControl", dir, dir, "key", "out.html"));
-
-            ISheet sheet = Open(Path.Combine(dir, "key_copy.xlsx")).GetSheetAt(0);
-            Assert.Equal(new[] { "a|b|c", "Other|[ - ]|Item", "|f|g" }, Enumerable.Range(0, 3).Select(r => $"{Text(sheet, r, 0)}|{Text(sheet, r, 1)}|{Text(sheet, r, 2)}"));
         }
 
         [Fact]
