@@ -28,8 +28,8 @@ public static class AnaliseFsExcel
                 foreach (var sheet in workbook.Worksheets)
                 {
                     var worksheet = (Worksheet)sheet;
-                    var collectionBase1 = worksheet.VPageBreaks;
-                    if (collectionBase1.Count > 0)
+                    var vPageBreaks = worksheet.VPageBreaks;
+                    if (vPageBreaks.Count > 0)
                     {
                         Console.Write("reject page break");
                         return;
@@ -70,10 +70,10 @@ public static class AnaliseFsExcel
                             throw new Exception("reject column hidden");
                         }
                     }
-                    var collectionBase = worksheet.HPageBreaks;
-                    if (collectionBase.Count > 0)
+                    var hPageBreaks = worksheet.HPageBreaks;
+                    if (hPageBreaks.Count > 0)
                     {
-                        foreach (var b in collectionBase)
+                        foreach (var b in hPageBreaks)
                         {
                             var htmlPageBreakEntity = new PageBreakEntity();
                             htmlPageBreakEntity.Index = worksheet.Index;
@@ -87,8 +87,8 @@ public static class AnaliseFsExcel
                             RowIndex = worksheet.Rows.Length,
                         });
                     }
-                    var collectionBase2 = worksheet.Pictures;
-                    picCount += collectionBase2.Count;
+                    var pictures = worksheet.Pictures;
+                    picCount += pictures.Count;
                 }
 
                 if (picCount > 10)
@@ -228,7 +228,7 @@ public static class AnaliseFsExcel
             try
             {
                 workbook.LoadFromFile(fileExcelFullPath);
-                var collectionBase = workbook.Worksheets;
+                var worksheets = workbook.Worksheets;
                 var htmlOption = new HTMLOptions();
                 htmlOption.ImageEmbedded = true;
                 htmlOption.StyleDefine = HTMLOptions.StyleDefineType.Inline;
@@ -236,14 +236,14 @@ public static class AnaliseFsExcel
                 /**
                  * 调整列宽
                  */
-                for (int index=0;index<collectionBase.Count;index++)
+                for (int index=0;index<worksheets.Count;index++)
                 {
                     var worksheet=workbook.Worksheets[index];
                     CellRange[] customWidthColumnRange = worksheet.Columns;
-                    foreach (var nameScope in customWidthColumnRange)
+                    foreach (var column in customWidthColumnRange)
                     {
-                        var customColumnWidth = nameScope.ColumnWidth;
-                        nameScope.ColumnWidth = customColumnWidth+2;
+                        var customColumnWidth = column.ColumnWidth;
+                        column.ColumnWidth = customColumnWidth+2;
                     }
                     var  htmlTempFullPath = Path.Join(htmlNewFullPath, (index+1) + ".html");
                     worksheet.SaveToHtml(htmlTempFullPath, htmlOption);
@@ -536,8 +536,8 @@ public static class AnaliseFsExcel
             foreach (HtmlNode div in divCollection)
             {
                 // 获取属性值
-                HtmlAttribute attributeValue = div.Attributes["title"];
-                if (attributeValue != null)
+                HtmlAttribute titleAttribute = div.Attributes["title"];
+                if (titleAttribute != null)
                 {
                     // 获取父节点
                     HtmlNode parentNode = div.ParentNode;
@@ -546,7 +546,7 @@ public static class AnaliseFsExcel
                     HtmlNode newSpan = doc.CreateElement("span");
 
                     // 设置新节点的内容为属性值
-                    newSpan.AppendChild(doc.CreateTextNode(HtmlDocument.HtmlEncode(attributeValue.DeEntitizeValue)));
+                    newSpan.AppendChild(doc.CreateTextNode(HtmlDocument.HtmlEncode(titleAttribute.DeEntitizeValue)));
 
                     // 将新节点添加到父节点
                     parentNode.AppendChild(newSpan);
@@ -591,13 +591,13 @@ public static class AnaliseFsExcel
     {
         string pattern = @"\." + Regex.Escape(className) + @"\s*{([^}]*)}";
         MatchCollection matchColl = Regex.Matches(styleContent, pattern);
-        string imgNumber = "";
+        string imgStyle = "";
         foreach (Match match in matchColl)
         {
-            imgNumber = match.Groups[1].Value ?? "";
+            imgStyle = match.Groups[1].Value ?? "";
         }
 
-        return imgNumber;
+        return imgStyle;
     }
 
     private static string GetImageNewStyle(string styleString, int height)
