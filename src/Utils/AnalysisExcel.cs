@@ -170,7 +170,7 @@ namespace SpireDemo01.Utils
                     if (!sheet.Rows[x].IsBlank)
                     {
                         //只取[TAG]左侧第一行单元格
-                        var cellname = sheet.Rows[x].CellList.Where(row => !row.IsBlank && row.Value != "[+]" && row.Value != "[i]").FirstOrDefault();
+                        var cellname = sheet.Rows[x].CellList.Where(c => !c.IsBlank && c.Value != "[+]" && c.Value != "[i]").FirstOrDefault();
                         for (int y = 0; y < sheet.Columns.Length; y++)
                         {
                             Sheetjson sheetjson = new Sheetjson();
@@ -211,12 +211,12 @@ namespace SpireDemo01.Utils
                 sheetindex++;
             }
 
-            var sa = new JsonSerializerSettings()
+            var settings = new JsonSerializerSettings()
             {
                 StringEscapeHandling = StringEscapeHandling.EscapeHtml
             };
             //保存分析结果到json
-            var json = Newtonsoft.Json.JsonConvert.SerializeObject(jsonList, Newtonsoft.Json.Formatting.None, sa);
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(jsonList, Newtonsoft.Json.Formatting.None, settings);
 
             System.Text.UTF8Encoding UTF8Enco = new System.Text.UTF8Encoding(false);
             System.IO.File.WriteAllText(System.IO.Path.Join(savePath, "analysis.json"), json, UTF8Enco);
@@ -296,7 +296,7 @@ namespace SpireDemo01.Utils
                     if (!sheet.Rows[x].IsBlank)
                     {
                         //只取[TAG]左侧第一行单元格
-                        var cellname = sheet.Rows[x].CellList.Where(row => !row.IsBlank && row.Value != "[+]" && row.Value != "[i]").FirstOrDefault();
+                        var cellname = sheet.Rows[x].CellList.Where(c => !c.IsBlank && c.Value != "[+]" && c.Value != "[i]").FirstOrDefault();
                         for (int y = 0; y < sheet.Columns.Length; y++)
                         {
                             Sheetjson sheetjson = new Sheetjson();
@@ -354,10 +354,10 @@ namespace SpireDemo01.Utils
                                 }
                                 if (cell.Value.Contains("[TAG],"))
                                 {
-                                    var array = cell.Value.Split(',');
-                                    var elementid = array[1].Replace("[", "").Replace("]", "");
-                                    var startPos = array[2].Replace("[", "");
-                                    var endPos = array[3].Replace("]", "");
+                                    var tagParts = cell.Value.Split(',');
+                                    var elementid = tagParts[1].Replace("[", "").Replace("]", "");
+                                    var startPos = tagParts[2].Replace("[", "");
+                                    var endPos = tagParts[3].Replace("]", "");
                                     var start = Convert.ToInt32(startPos) + y;
                                     var end = Convert.ToInt32(endPos) + y;
                                     sheetjson.colstatus = 3;
@@ -372,10 +372,10 @@ namespace SpireDemo01.Utils
                                 }
                                 if (cell.Value.Contains("[REF],"))
                                 {
-                                    var array = cell.Value.Split(',');
-                                    var tagid = array[1].Replace("[", "").Replace("]", "");
-                                    var startref = array[2].Replace("[", "");
-                                    var endres = array[3].Replace("]", "");
+                                    var refParts = cell.Value.Split(',');
+                                    var tagid = refParts[1].Replace("[", "").Replace("]", "");
+                                    var startref = refParts[2].Replace("[", "");
+                                    var endres = refParts[3].Replace("]", "");
                                     var refstart = Convert.ToInt32(startref) + y;
                                     var refend = Convert.ToInt32(endres) + y;
                                     sheetjson.colstatus = 4;
