@@ -12,7 +12,7 @@ namespace SpireDemo01.Utils;
 
 public static class AnalysisWord
 {
-    public static void ConvertWordToHtml(string filePath, string savePath, string judgeExcelPath)
+    public static void ConvertWordToHtml(string filePath, string savePath, string judgeDocPath)
     {
         try
         {
@@ -32,7 +32,7 @@ public static class AnalysisWord
                 return;
             }
 
-            var judgeDoc = judgeExcelPath;
+            var judgeDoc = judgeDocPath;
             if (judgeDoc.EndsWith(".doc"))
             {
                 judgeDoc = filePath.Replace(".doc", ".docx");
@@ -106,46 +106,46 @@ public static class AnalysisWord
                 if (Directory.Exists(videoPath))
                 {
                     var dir = new DirectoryInfo(videoPath);
-                    var extension = dir.GetFileSystemInfos();
-                    var bo = true;
-                    foreach (var fileInfo in extension)
+                    var mediaFiles = dir.GetFileSystemInfos();
+                    var acceptPic = true;
+                    foreach (var fileInfo in mediaFiles)
                     {
                         if (!fileInfo.Extension.Contains(".jpg") && !fileInfo.Extension.Contains(".emf") &&
                             !fileInfo.Extension.Contains(".jpeg") && !fileInfo.Extension.Contains(".png") &&
                             !fileInfo.Extension.Contains(".bmp"))
                         {
-                            bo = false;
+                            acceptPic = false;
                         }
 
-                        if (!bo)
+                        if (!acceptPic)
                         {
                             Console.Write("pic type is not support");
                             return;
                         }
 
-                        if (bo)
+                        if (acceptPic)
                         {
                             var fi = new FileInfo(fileInfo.FullName);
                             var mb = Math.Round(Convert.ToDouble(fi.Length) / Convert.ToDouble(1024) / 1024, 2);
                             if (mb > 2)
                             {
-                                bo = false;
+                                acceptPic = false;
                             }
 
-                            if (!bo)
+                            if (!acceptPic)
                             {
                                 Console.Write("image size");
                                 return;
                             }
                         }
 
-                        if (!bo)
+                        if (!acceptPic)
                         {
                             break;
                         }
                     }
 
-                    if (!bo)
+                    if (!acceptPic)
                     {
                         Console.Write("pic type is not support");
                         return;
@@ -178,13 +178,13 @@ public static class AnalysisWord
                 wr.WriteLine("<head>");
                 wr.WriteLine("<meta http-equiv=\"Content-Type\" content=\"text/html;charset=utf-8\" />");
                 wr.WriteLine("<title></title>");
-                using (Stream s2 = new FileStream(htmlPath, FileMode.Open))
+                using (Stream htmlStream = new FileStream(htmlPath, FileMode.Open))
                 {
-                    var doc1 = new HtmlDocument();
-                    doc1.Load(s2);
+                    var htmlDoc = new HtmlDocument();
+                    htmlDoc.Load(htmlStream);
 
                     //去掉a链接
-                    var nodes = doc1.DocumentNode.SelectNodes("//*[@href]");
+                    var nodes = htmlDoc.DocumentNode.SelectNodes("//*[@href]");
                     if (nodes != null)
                     {
                         foreach (var node in nodes)
@@ -198,7 +198,7 @@ public static class AnalysisWord
                     }
 
                     //去掉id属性
-                    var divNodes = doc1.DocumentNode.SelectNodes("//*[@id]");
+                    var divNodes = htmlDoc.DocumentNode.SelectNodes("//*[@id]");
                     if (divNodes != null)
                     {
                         foreach (var node in divNodes)
@@ -214,7 +214,7 @@ public static class AnalysisWord
                         }
                     }
 
-                    var headNodes = doc1.DocumentNode.SelectNodes("//style");
+                    var headNodes = htmlDoc.DocumentNode.SelectNodes("//style");
                     if (headNodes != null)
                     {
                         foreach (var node in headNodes)
@@ -228,7 +228,7 @@ public static class AnalysisWord
                     wr.WriteLine("</head>");
                     wr.WriteLine("<body>");
 
-                    var bodyNode = doc1.DocumentNode.SelectSingleNode("//body");
+                    var bodyNode = htmlDoc.DocumentNode.SelectSingleNode("//body");
 
                     wr.WriteLine(bodyNode.InnerHtml);
                 }
@@ -263,9 +263,9 @@ public static class AnalysisWord
             {
                 foreach (Spire.Doc.TableCell cell in row.Cells)
                 {
-                    foreach (DocumentObject obj2 in cell.ChildObjects)
+                    foreach (DocumentObject cellObject in cell.ChildObjects)
                     {
-                        RemoveLinksInPara(obj2, document);
+                        RemoveLinksInPara(cellObject, document);
                     }
                 }
             }
