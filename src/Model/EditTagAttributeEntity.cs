@@ -54,20 +54,17 @@ namespace SpireDemo01.Model
                 {
                     if (periodType == "duration")
                     {
-                        var date = Convert.ToDateTime(period.Split("-")[0]);
-                        return date.Year;
+                        return Convert.ToDateTime(period.Split("-")[0]).Year;
                     }
                     else
                     {
-                        var date = Convert.ToDateTime(period);
-                        return date.Year;
+                        return Convert.ToDateTime(period).Year;
                     }
                 }
                 catch (Exception)
                 {
 
-                    var date = DateTime.Now;
-                    return date.Year;
+                    return DateTime.Now.Year;
                 }
                     
             }

@@ -9,18 +9,16 @@ namespace SpireDemo01.Utils;
 public static class CommonConstant
 {
     
-    public static string GetPublishDate(string jsonString)
+    public static string GetPublishDate(string jsonFilePath)
     {
         // 读取JSON文件
-        string jsonText = File.ReadAllText(jsonString);
+        string jsonText = File.ReadAllText(jsonFilePath);
 
         // 解析JSON文件
         JObject json = JObject.Parse(jsonText);
 
         // 获取publishDate属性的值
-        string publishDate = json["publishDate"]?.ToString();
-
-        return publishDate;
+        return json["publishDate"]?.ToString();
     }
 
     public static int GetCurrentYear()
