@@ -95,14 +95,13 @@ namespace SpireDemo01.Utils
             var editTagList = JsonConvert.DeserializeObject<List<EditTagAttributeEntity>>(editTagAttributeText);
 
             var additionInfo = CommonUtil.GetAdditionInfoIsBir52(essential.tc_IRDFileNumber);
-            var packageNameTemp = packageName;
 
 
             string jsonText = File.ReadAllText(tcJsonPath);
             JObject jsonObject = JObject.Parse(jsonText);
             string tcJsonStr = jsonObject["tc"].ToString();
             var hkdUnitRef = "";
-            var startCount = 0;
+            var defaultScale = 0;
             var taxonomyList = JsonConvert.DeserializeObject<TaxonomyEntity>(tcJsonStr);
             //处理manual
             List<ManualTagEntity> fileManualTagList = new List<ManualTagEntity>();
@@ -247,8 +246,8 @@ namespace SpireDemo01.Utils
             }
 
 
-            PropertyInfo[] properties1 = essential.GetType().GetProperties();
-            foreach (var item in properties1)
+            PropertyInfo[] essentialProperties = essential.GetType().GetProperties();
+            foreach (var item in essentialProperties)
             {
                 TagEntity tempEntity = taxonomyList.Tags.Where(a => a.TagIdentifier == item.Name).FirstOrDefault();
                 if (tempEntity != null)
@@ -435,13 +434,13 @@ namespace SpireDemo01.Utils
                 sheet_.SaveToHtml(htmlFilePath, options);
                 filesCount += 1;
             }
-            var outputDir = Path.Join(zipfilePath, packageNameTemp);
+            var outputFilePath = Path.Join(zipfilePath, packageName);
 
             DirectoryInfo root = new DirectoryInfo(htmlsPath);
 
             string fullKey = "ird" + Guid.NewGuid().ToString();
             string entryKey = "ird" + Guid.NewGuid().ToString();
-            using (FileStream fs = new FileStream(outputDir, FileMode.CreateNew, FileAccess.Write))
+            using (FileStream fs = new FileStream(outputFilePath, FileMode.CreateNew, FileAccess.Write))
             {
                 StreamWriter sw = new StreamWriter(fs);
 
@@ -472,8 +471,7 @@ namespace SpireDemo01.Utils
 
                 sw.WriteLine("</head><body>");
                 sw.WriteLine("<div style='display:none'><ix:header>");
-                var url = CommonConstant.url;
-                sw.WriteLine($"<ix:references xml:lang=\"zh\"><link:schemaRef xlink:type=\"simple\" xlink:href=\"{url}{publicDate}/ird_tc-zh-hk_entry_point_{publicDate}.xsd\" ></link:schemaRef></ix:references>");
+                sw.WriteLine($"<ix:references xml:lang=\"zh\"><link:schemaRef xlink:type=\"simple\" xlink:href=\"{CommonConstant.url}{publicDate}/ird_tc-zh-hk_entry_point_{publicDate}.xsd\" ></link:schemaRef></ix:references>");
 
                 var startDate = taxReturnFormList.Where(a => a.taxonomy == "tc_BasisPeriodStartDate").FirstOrDefault();
                 var start = Convert.ToDateTime(startDate.answer);
@@ -498,8 +496,8 @@ namespace SpireDemo01.Utils
                 List<TaggingPeriodEntity> taggingPeriodEntityList = new List<TaggingPeriodEntity>();
                 foreach (var item in editTagList)
                 {
-                    var tempManualList = manualTagList.Where(a => a.ukey == item.tagKey).FirstOrDefault();
-                    if (tempManualList == null)
+                    var matchedManualTag = manualTagList.Where(a => a.ukey == item.tagKey).FirstOrDefault();
+                    if (matchedManualTag == null)
                     {
                         continue;
                     }
@@ -707,7 +705,7 @@ namespace SpireDemo01.Utils
                 sw.WriteLine("<table border='1' cellspacing='0' cellpadding='0' width='0' style='width: 80%;'>");
 
                 sw.WriteLine("<tr><td style='width:60%;'>標準標籤</td><td style='word-wrap: break-word;'>值</td></tr>");
-                foreach (var item in properties1)
+                foreach (var item in essentialProperties)
                 {
                     TagEntity taxonomyInfo = taxonomyList.Tags.Where(a => a.TagIdentifier == item.Name).FirstOrDefault();
                     if (taxonomyInfo != null)
@@ -763,8 +761,7 @@ namespace SpireDemo01.Utils
                             }
                             else if (item.Name == "tc_ReasonsForTheChangeOfAccountingDate")
                             {
-                                var tempNo = essential.tc_AccountingDateDifferentFromThatOfLastYear;
-                                if (tempNo == "0")
+                                if (essential.tc_AccountingDateDifferentFromThatOfLastYear == "0")
                                 {
                                     sw.WriteLine($"<tr><td>{taxonomyInfo.LabelName}</td><td></td></tr>");
                                     continue;
@@ -784,7 +781,7 @@ namespace SpireDemo01.Utils
                             }
                             else
                             {
-                                string curXbrlContentText = GetXBRLStr(taxonomyInfo, curPriodType, curType, tdText, curTagCaption, startCount);
+                                string curXbrlContentText = GetXBRLStr(taxonomyInfo, curPriodType, curType, tdText, curTagCaption, defaultScale);
                                 if (item.Name == "tc_ReasonsForTheChangeOfAccountingDate")
                                 {
                                     sw.WriteLine($"<tr><td>{taxonomyInfo.LabelName}</td><td style='word-wrap: break-word;'>{curXbrlContentText}</td></tr>");
@@ -831,7 +828,7 @@ namespace SpireDemo01.Utils
                         }
                         else
                         {
-                            var curXbrlContentText = GetXBRLStr(taxonomyInfo, curPriodType, curType, item.answer.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"), curTagCaption, startCount);
+                            var curXbrlContentText = GetXBRLStr(taxonomyInfo, curPriodType, curType, item.answer.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"), curTagCaption, defaultScale);
                             sw.WriteLine($"<tr><td>{taxonomyInfo.LabelName}</td><td style='word-wrap: break-word;'>{curXbrlContentText}</td></tr>");
                         }
                     }
@@ -884,7 +881,7 @@ namespace SpireDemo01.Utils
                         }
                         else
                         {
-                            var curXbrlContentText = GetXBRLStr(taxonomyInfo, curPriodType, curType, item.answer.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"), curTagCaption, startCount);
+                            var curXbrlContentText = GetXBRLStr(taxonomyInfo, curPriodType, curType, item.answer.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"), curTagCaption, defaultScale);
                             sw.WriteLine($"<tr><td style='word-wrap: break-word;'>{taxonomyInfo.LabelName}</td><td style='word-wrap: break-word;'>{curXbrlContentText}</td></tr>");
                         }
                     }
@@ -922,23 +919,23 @@ namespace SpireDemo01.Utils
                             continue;
                         }
                         sw.WriteLine("<tr>");
-                        var precedentpartner = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerPrecedentPartner", item.key, item.precedentpartner, startCount, hkdUnitRef);
+                        var precedentpartner = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerPrecedentPartner", item.key, item.precedentpartner, defaultScale, hkdUnitRef);
                         sw.WriteLine("<td style='word-wrap: break-word;'>" + precedentpartner + "</td>");
-                        var name = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerFullName", item.key, item.name, startCount, hkdUnitRef);
+                        var name = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerFullName", item.key, item.name, defaultScale, hkdUnitRef);
                         sw.WriteLine("<td style='word-wrap: break-word;'>" + name + "</td>");
-                        var dateentered = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerDateEntered", item.key, item.dateentered, startCount, hkdUnitRef);
+                        var dateentered = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerDateEntered", item.key, item.dateentered, defaultScale, hkdUnitRef);
                         sw.WriteLine("<td style='word-wrap: break-word;'>" + dateentered + "</td>");
-                        var dateleft = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerDateLeft", item.key, item.dateleft, startCount, hkdUnitRef);
+                        var dateleft = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerDateLeft", item.key, item.dateleft, defaultScale, hkdUnitRef);
                         sw.WriteLine("<td style='word-wrap: break-word;'>" + dateleft + "</td>");
-                        var hkidorno = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerHKIDOrBRNumber", item.key, item.hkidorno, startCount, hkdUnitRef);
+                        var hkidorno = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerHKIDOrBRNumber", item.key, item.hkidorno, defaultScale, hkdUnitRef);
                         sw.WriteLine("<td style='word-wrap: break-word;'>" + hkidorno + "</td>");
-                        var personal = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerPersonalAssessment", item.key, item.personal, startCount, hkdUnitRef);
+                        var personal = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerPersonalAssessment", item.key, item.personal, defaultScale, hkdUnitRef);
                         sw.WriteLine("<td style='word-wrap: break-word;'>" + personal + "</td>");
-                        var ratio = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerProfitLossSharingRatio", item.key, item.ratio, startCount, hkdUnitRef);
+                        var ratio = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerProfitLossSharingRatio", item.key, item.ratio, defaultScale, hkdUnitRef);
                         sw.WriteLine("<td style='word-wrap: break-word;'>" + ratio + "</td>");
-                        var adjustedloss = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerAllocationOfAssessableProfitsAdjustedLoss", item.key, item.adjustedloss, startCount, hkdUnitRef);
+                        var adjustedloss = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerAllocationOfAssessableProfitsAdjustedLoss", item.key, item.adjustedloss, defaultScale, hkdUnitRef);
                         sw.WriteLine("<td style='word-wrap: break-word;'>" + adjustedloss + "</td>");
-                        var mpfso = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerMPF", item.key, item.mpfso, startCount, hkdUnitRef);
+                        var mpfso = GetPartnerInfoResult(taxonomyList, dic, allTemplateTag, usedTypes, "tc_BIR52ProprietorPartnerMPF", item.key, item.mpfso, defaultScale, hkdUnitRef);
                         sw.WriteLine("<td style='word-wrap: break-word;'>" + mpfso + "</td>");
                         sw.WriteLine("</tr>");
                     }
@@ -972,7 +969,7 @@ namespace SpireDemo01.Utils
                 sw.WriteLine("</table>");
                 sw.WriteLine("</div>");
 
-                int count1 = 0;
+                int sheetIndex = 0;
                 var infoList1 = root.GetFiles().OrderBy(x => Convert.ToInt16(x.Name.Replace(".html", ""))).ToList();
 
                 foreach (FileInfo info in infoList1)
@@ -1051,7 +1048,7 @@ namespace SpireDemo01.Utils
                                 HtmlNodeCollection trNodes = node.SelectNodes(".//tr");
                                 if (trNodes != null)
                                 {
-                                    int currentTag = 0;
+                                    int rowIndex = 0;
                                     int trIndex = 1;
                                     foreach (var trNode in trNodes)
                                     {
@@ -1110,7 +1107,7 @@ namespace SpireDemo01.Utils
 
                                                 if (tdRealPostion == -1)
                                                 {
-                                                    var findRowSpan = listOfRowSpan.Where(a => currentTag >= a.StartRow && currentTag <= a.EndRow).ToList();
+                                                    var findRowSpan = listOfRowSpan.Where(a => rowIndex >= a.StartRow && rowIndex <= a.EndRow).ToList();
                                                     if (findRowSpan != null)
                                                     {
                                                         tdRealPostion = tdRealPostion + findRowSpan.Count;
@@ -1118,8 +1115,8 @@ namespace SpireDemo01.Utils
                                                 }
 
                                                 tdRealPostion = tdRealPostion + 1;
-                                                var curTaxonomy = filterAnalysisList.Where(a => a.sheetindex == count1 && a.rowindex == currentTag && a.columnindex == tdRealPostion).FirstOrDefault();
-                                                var curValue = allTaxonomyValueList.Where(a => a.sheetindex == count1 && a.rowindex == currentTag && a.columnindex == tdRealPostion).FirstOrDefault();
+                                                var curTaxonomy = filterAnalysisList.Where(a => a.sheetindex == sheetIndex && a.rowindex == rowIndex && a.columnindex == tdRealPostion).FirstOrDefault();
+                                                var curValue = allTaxonomyValueList.Where(a => a.sheetindex == sheetIndex && a.rowindex == rowIndex && a.columnindex == tdRealPostion).FirstOrDefault();
 
                                                 if (tdNode.HasAttributes)
                                                 {
@@ -1133,8 +1130,8 @@ namespace SpireDemo01.Utils
 
                                                         var rowSpanNum = Convert.ToInt32(rowSpanStr);
 
-                                                        rowSpanObj.StartRow = currentTag;
-                                                        rowSpanObj.EndRow = currentTag + rowSpanNum - 1;
+                                                        rowSpanObj.StartRow = rowIndex;
+                                                        rowSpanObj.EndRow = rowIndex + rowSpanNum - 1;
 
                                                         listOfRowSpan.Add(rowSpanObj);
                                                     }
@@ -1184,17 +1181,17 @@ namespace SpireDemo01.Utils
                                                             relatedTaxonomy = filterAnalysisList.Where(a => a.fkey != null && a.ukey == curTaxonomy.fkey).FirstOrDefault();
                                                             if (relatedTaxonomy != null && !string.IsNullOrEmpty(relatedTaxonomy.elementid))
                                                             {
-                                                                innerText = GetiXbrlResult(tagEntity, dic, tdInnerHtml, innerText, count1, currentTag, tdRealPostion, startCount, editTagList, allTemplateTag, usedTypes, curTaxonomy.ukey, true, placeHolder, curValue);
+                                                                innerText = GetiXbrlResult(tagEntity, dic, tdInnerHtml, innerText, sheetIndex, rowIndex, tdRealPostion, defaultScale, editTagList, allTemplateTag, usedTypes, curTaxonomy.ukey, true, placeHolder, curValue);
                                                                 var relatedTagEntity = taxonomyList.Tags.Where(a => a.TagIdentifier == relatedTaxonomy.elementid).FirstOrDefault();
                                                                 if (relatedTagEntity != null)
                                                                 {
-                                                                    var relatedText = GetiXbrlResult(relatedTagEntity, dic, tdInnerHtml, innerText, count1, currentTag, tdRealPostion, startCount, editTagList, allTemplateTag, usedTypes, relatedTaxonomy.ukey, false, "", curValue);
+                                                                    var relatedText = GetiXbrlResult(relatedTagEntity, dic, tdInnerHtml, innerText, sheetIndex, rowIndex, tdRealPostion, defaultScale, editTagList, allTemplateTag, usedTypes, relatedTaxonomy.ukey, false, "", curValue);
                                                                     innerText = innerText.Replace("[valueholder]", relatedText);
                                                                 }
                                                             }
                                                             else
                                                             {
-                                                                innerText = GetiXbrlResult(tagEntity, dic, tdInnerHtml, innerText, count1, currentTag, tdRealPostion, startCount, editTagList, allTemplateTag, usedTypes, curTaxonomy.ukey, true, "", curValue);
+                                                                innerText = GetiXbrlResult(tagEntity, dic, tdInnerHtml, innerText, sheetIndex, rowIndex, tdRealPostion, defaultScale, editTagList, allTemplateTag, usedTypes, curTaxonomy.ukey, true, "", curValue);
                                                             }
 
                                                         }
@@ -1204,15 +1201,15 @@ namespace SpireDemo01.Utils
                                                             relatedTaxonomy = filterAnalysisList.Where(a => a.fkey != null && a.fkey == curTaxonomy.ukey).FirstOrDefault();
                                                             if (relatedTaxonomy != null && !string.IsNullOrEmpty(relatedTaxonomy.elementid))
                                                             {
-                                                                innerText = GetiXbrlResult(tagEntity, dic, tdInnerHtml, innerText, count1, currentTag, tdRealPostion, startCount, editTagList, allTemplateTag, usedTypes, curTaxonomy.ukey, false, "", curValue);
+                                                                innerText = GetiXbrlResult(tagEntity, dic, tdInnerHtml, innerText, sheetIndex, rowIndex, tdRealPostion, defaultScale, editTagList, allTemplateTag, usedTypes, curTaxonomy.ukey, false, "", curValue);
 
                                                                 var relatedTagEntity = taxonomyList.Tags.Where(a => a.TagIdentifier == relatedTaxonomy.elementid).FirstOrDefault();
                                                                 if (relatedTagEntity != null)
                                                                 {
-                                                                    var relatedCurTaxonomy = filterAnalysisList.Where(a => a.sheetindex == count1 && a.rowindex == currentTag && a.columnindex == tdRealPostion && a.fkey != null).FirstOrDefault();
+                                                                    var relatedCurTaxonomy = filterAnalysisList.Where(a => a.sheetindex == sheetIndex && a.rowindex == rowIndex && a.columnindex == tdRealPostion && a.fkey != null).FirstOrDefault();
                                                                     if (relatedCurTaxonomy != null)
                                                                     {
-                                                                        var relatedText = GetiXbrlResult(relatedTagEntity, dic, tdInnerHtml, innerText, count1, currentTag, tdRealPostion, startCount, editTagList, allTemplateTag, usedTypes, relatedCurTaxonomy.ukey, true, placeHolder, curValue);
+                                                                        var relatedText = GetiXbrlResult(relatedTagEntity, dic, tdInnerHtml, innerText, sheetIndex, rowIndex, tdRealPostion, defaultScale, editTagList, allTemplateTag, usedTypes, relatedCurTaxonomy.ukey, true, placeHolder, curValue);
                                                                         innerText = relatedText.Replace("[valueholder]", innerText);
                                                                     }
 
@@ -1220,7 +1217,7 @@ namespace SpireDemo01.Utils
                                                             }
                                                             else
                                                             {
-                                                                innerText = GetiXbrlResult(tagEntity, dic, tdInnerHtml, innerText, count1, currentTag, tdRealPostion, startCount, editTagList, allTemplateTag, usedTypes, curTaxonomy.ukey, true, "", curValue);
+                                                                innerText = GetiXbrlResult(tagEntity, dic, tdInnerHtml, innerText, sheetIndex, rowIndex, tdRealPostion, defaultScale, editTagList, allTemplateTag, usedTypes, curTaxonomy.ukey, true, "", curValue);
                                                             }
                                                         }
                                                     }
@@ -1274,7 +1271,7 @@ namespace SpireDemo01.Utils
                                         sw.WriteLine("</tr>");
 
                                         trIndex++;
-                                        currentTag++;
+                                        rowIndex++;
                                     }
                                 }
 
@@ -1283,7 +1280,7 @@ namespace SpireDemo01.Utils
                         }
 
                     }
-                    count1++;
+                    sheetIndex++;
                 }
 
                 var rolloverBasic = new RolloverBasicInfo
@@ -1291,7 +1288,7 @@ namespace SpireDemo01.Utils
                     filetype = tType == "T" ? 1 : 2,
                     year = yearofassessment,
                     lastModifyDate = DateTime.Now,
-                    packageName = packageNameTemp,
+                    packageName = packageName,
                     name = templateID,
                     scale = 0,
                     rounding = 0,
@@ -1307,11 +1304,11 @@ namespace SpireDemo01.Utils
                 {
                     if (item.operationType == 1)
                     {
-                        var integers = allTaxonomyValueList.Where(a => a.elementid == item.tagname).ToList();
+                        var tagValues = allTaxonomyValueList.Where(a => a.elementid == item.tagname).ToList();
                         decimal sum = 0;
-                        foreach (var integer in integers)
+                        foreach (var tagValue in tagValues)
                         {
-                            sum = sum + Convert.ToDecimal(integer.cellvalue);
+                            sum = sum + Convert.ToDecimal(tagValue.cellvalue);
                         }
                         var taxonomyInfo = taxonomyList.Tags.Where(a => a.TagIdentifier == item.tagname).FirstOrDefault();
                         if (taxonomyInfo != null)
@@ -1320,7 +1317,7 @@ namespace SpireDemo01.Utils
                             var curTagCaption = dic[info];
                             var curPriodType = allTemplateTag.Where(a => a.PeriodType == taxonomyInfo.PeriodType).FirstOrDefault();
                             var curType = usedTypes.Where(a => a.Type == taxonomyInfo.Type).FirstOrDefault();
-                            var curXbrlContentText = GetXBRLStr(taxonomyInfo, curPriodType, curType, sum.ToString(), curTagCaption, startCount);
+                            var curXbrlContentText = GetXBRLStr(taxonomyInfo, curPriodType, curType, sum.ToString(), curTagCaption, defaultScale);
                             sw.WriteLine("<div>" + curXbrlContentText + "</div>");
                         }
                     }
@@ -1340,7 +1337,7 @@ namespace SpireDemo01.Utils
                         var curPriodType = allTemplateTag.Where(a => a.PeriodType == taxonomyInfo.PeriodType).FirstOrDefault();
                         var curType = usedTypes.Where(a => a.Type == taxonomyInfo.Type).FirstOrDefault();
                         
-                        var curXbrlContentText = GetXBRLStr(taxonomyInfo, curPriodType, curType, "0", curTagCaption, startCount, hkdUnitRef);
+                        var curXbrlContentText = GetXBRLStr(taxonomyInfo, curPriodType, curType, "0", curTagCaption, defaultScale, hkdUnitRef);
                         sw.WriteLine("<div>" + curXbrlContentText + "</div>");
                     }
                 }
@@ -1378,9 +1375,9 @@ namespace SpireDemo01.Utils
         /// <param name="taxonomyInfo">税项基本信息类型</param>
         /// <param name="tdText">td的文本数据</param>
         /// <returns>可视化结果数据</returns>
-        public static string GetiXbrlResult(TagEntity taxonomyInfo, Dictionary<string, string> dic, string tdText, string ixbrNode, int j, int n, int tdRealPostion, int scale, List<EditTagAttributeEntity> editTagList, List<PeriodTypeEntity> allTemplateTag, List<TypeEntity> typeEntities, string key,bool needSpan,string placeHolder,Model.AllTaxonomyValueDto curValue)
+        public static string GetiXbrlResult(TagEntity taxonomyInfo, Dictionary<string, string> dic, string tdText, string ixbrNode, int sheetIndex, int rowIndex, int tdRealPostion, int scale, List<EditTagAttributeEntity> editTagList, List<PeriodTypeEntity> allTemplateTag, List<TypeEntity> typeEntities, string key,bool needSpan,string placeHolder,Model.AllTaxonomyValueDto curValue)
         {
-            var tName = "ird" + Guid.NewGuid().ToString();
+            var factId = "ird" + Guid.NewGuid().ToString();
 
             var info = taxonomyInfo.Type?.Split(":")[1];
             var curTagCaption = dic[info];
@@ -1394,7 +1391,7 @@ namespace SpireDemo01.Utils
             }
             else
             {
-                var mytemp = editTagList.Where(a => key != null && a.tagKey == key).FirstOrDefault();
+                var editTagAttribute = editTagList.Where(a => key != null && a.tagKey == key).FirstOrDefault();
                 var unitInfoId = "";
                 var curId = "";
                 var decimalValue = "INF";
@@ -1410,30 +1407,30 @@ namespace SpireDemo01.Utils
                     curId = curPriodType.ContentID;
                 }
 
-                if (mytemp != null)
+                if (editTagAttribute != null)
                 {
 
-                    if (!string.IsNullOrEmpty(mytemp.tempUnitID))
+                    if (!string.IsNullOrEmpty(editTagAttribute.tempUnitID))
                     {
-                        unitInfoId = mytemp.tempUnitID;
+                        unitInfoId = editTagAttribute.tempUnitID;
                     }
 
-                    if (!string.IsNullOrEmpty(mytemp.tempContentID))
+                    if (!string.IsNullOrEmpty(editTagAttribute.tempContentID))
                     {
-                        curId = mytemp.tempContentID;
+                        curId = editTagAttribute.tempContentID;
                     }
 
-                    decimalValue = mytemp.decimals;
-                    scale = getScaleValue(mytemp.scale);
+                    decimalValue = editTagAttribute.decimals;
+                    scale = getScaleValue(editTagAttribute.scale);
                     if (taxonomyInfo.Type == "xbrli:dateItemType")
                     {
-                        ixbrNode = GetDateXbrlTypeInfo(tdText, ixbrNode, curId, tIdentifier, tName, needSpan, placeHolder);
+                        ixbrNode = GetDateXbrlTypeInfo(tdText, ixbrNode, curId, tIdentifier, factId, needSpan, placeHolder);
                     }
                     else
                     {
                         if (curTagCaption == "nonNumeric")
                         {
-                            ixbrNode = GetNoNumberXbrlTypeInfo(info, tdText, ixbrNode, tIdentifier, tName, curId, needSpan, placeHolder);
+                            ixbrNode = GetNoNumberXbrlTypeInfo(info, tdText, ixbrNode, tIdentifier, factId, curId, needSpan, placeHolder);
                         }
                         else
                         {
@@ -1441,15 +1438,15 @@ namespace SpireDemo01.Utils
 
                             if (taxonomyInfo.Type == "xbrli:monetaryItemType" || taxonomyInfo.Type == "xbrli:decimalItemType" || taxonomyInfo.Type == "num:areaItemType" || taxonomyInfo.Type == "xbrli:pureItemType" || taxonomyInfo.Type == "num:perShareItemType" || taxonomyInfo.Type == "xbrli:sharesItemType")
                             {
-                                ixbrNode = GetNumberXbrlTypeInfo(tdText, getReverseValue(mytemp.reverse), ixbrNode, curId, unitInfoId, tIdentifier, tName, decimalValue, scale, needSpan, placeHolder, curValue);
+                                ixbrNode = GetNumberXbrlTypeInfo(tdText, getReverseValue(editTagAttribute.reverse), ixbrNode, curId, unitInfoId, tIdentifier, factId, decimalValue, scale, needSpan, placeHolder, curValue);
                             }
                             else if (taxonomyInfo.Type == "num:percentItemType")
                             {
-                                ixbrNode = GetPercentXbrlTypeInfo(resultValue, tdText, getReverseValue(mytemp.reverse), ixbrNode, curId, unitInfoId, tIdentifier, tName, decimalValue, needSpan, placeHolder);
+                                ixbrNode = GetPercentXbrlTypeInfo(resultValue, tdText, getReverseValue(editTagAttribute.reverse), ixbrNode, curId, unitInfoId, tIdentifier, factId, decimalValue, needSpan, placeHolder);
                             }
                             else
                             {
-                                ixbrNode = GetOtherXbrlTypeInfo(tdText, ixbrNode, curId, unitInfoId, tIdentifier, tName, decimalValue, scale, needSpan, placeHolder);
+                                ixbrNode = GetOtherXbrlTypeInfo(tdText, ixbrNode, curId, unitInfoId, tIdentifier, factId, decimalValue, scale, needSpan, placeHolder);
                             }
                         }
                     }
@@ -1459,13 +1456,13 @@ namespace SpireDemo01.Utils
                     scale = 0;
                     if (taxonomyInfo.Type == "xbrli:dateItemType")
                     {
-                        ixbrNode = GetDateXbrlTypeInfo(tdText, ixbrNode, curId, tIdentifier, tName, needSpan, placeHolder);
+                        ixbrNode = GetDateXbrlTypeInfo(tdText, ixbrNode, curId, tIdentifier, factId, needSpan, placeHolder);
                     }
                     else
                     {
                         if (curTagCaption == "nonNumeric")
                         {
-                            ixbrNode = GetNoNumberXbrlTypeInfo(info, tdText, ixbrNode, tIdentifier, tName, curId, needSpan, placeHolder);
+                            ixbrNode = GetNoNumberXbrlTypeInfo(info, tdText, ixbrNode, tIdentifier, factId, curId, needSpan, placeHolder);
                         }
                         else
                         {
@@ -1473,15 +1470,15 @@ namespace SpireDemo01.Utils
 
                             if (taxonomyInfo.Type == "xbrli:monetaryItemType" || taxonomyInfo.Type == "xbrli:decimalItemType" || taxonomyInfo.Type == "num:areaItemType" || taxonomyInfo.Type == "xbrli:pureItemType" || taxonomyInfo.Type == "num:perShareItemType" || taxonomyInfo.Type == "xbrli:sharesItemType")
                             {
-                                ixbrNode = GetNumberXbrlTypeInfo(tdText, false, ixbrNode, curId, unitInfoId, tIdentifier, tName, decimalValue, scale, needSpan, placeHolder, curValue);
+                                ixbrNode = GetNumberXbrlTypeInfo(tdText, false, ixbrNode, curId, unitInfoId, tIdentifier, factId, decimalValue, scale, needSpan, placeHolder, curValue);
                             }
                             else if (taxonomyInfo.Type == "num:percentItemType")
                             {
-                                ixbrNode = GetPercentXbrlTypeInfo(resultValue, tdText, false, ixbrNode, curId, unitInfoId, tIdentifier, tName, decimalValue, needSpan, placeHolder);
+                                ixbrNode = GetPercentXbrlTypeInfo(resultValue, tdText, false, ixbrNode, curId, unitInfoId, tIdentifier, factId, decimalValue, needSpan, placeHolder);
                             }
                             else
                             {
-                                ixbrNode = GetOtherXbrlTypeInfo(tdText, ixbrNode, curId, unitInfoId, tIdentifier, tName, decimalValue, scale, needSpan, placeHolder);
+                                ixbrNode = GetOtherXbrlTypeInfo(tdText, ixbrNode, curId, unitInfoId, tIdentifier, factId, decimalValue, scale, needSpan, placeHolder);
                             }
                         }
                     }
@@ -2050,14 +2047,13 @@ namespace SpireDemo01.Utils
                         ContentID = hkdUnitRef,
                     };
                 }
-                string curXbrlContentText = GetXBRLStrForPartner(taxonomyInfo, "ird"+key, curType, value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"), curTagCaption, scale);
-                return "" + curXbrlContentText + "";
+                return GetXBRLStrForPartner(taxonomyInfo, "ird"+key, curType, value.Replace("&", "&amp;").Replace("<", "&lt;").Replace(">", "&gt;"), curTagCaption, scale);
             }
         }
         private static string GetXBRLStr(TagEntity taxonomyInfo, PeriodTypeEntity curPriodType, TypeEntity curType, string tdText,
             string info,int scale,string hkdUnitRef="")
         {
-            var tName = "ird" + Guid.NewGuid().ToString();
+            var factId = "ird" + Guid.NewGuid().ToString();
             var itemType = taxonomyInfo.Type?.Split(":")[1];
             var tIdentifier = taxonomyInfo.Prefix + ":" + taxonomyInfo.Name;
             string result;
@@ -2084,7 +2080,7 @@ namespace SpireDemo01.Utils
                         resultValue = CommonConstant.ConvertToDdMmYyyy(resultValue);
                     }
                    
-                    result = $"<span><ix:nonNumeric contextRef=\"{curPriodType.ContentID}\"  name=\"{tIdentifier}\" id=\"{tName}\" format=\"ixt:date-day-month-year\">{resultValue}</ix:nonNumeric></span>";
+                    result = $"<span><ix:nonNumeric contextRef=\"{curPriodType.ContentID}\"  name=\"{tIdentifier}\" id=\"{factId}\" format=\"ixt:date-day-month-year\">{resultValue}</ix:nonNumeric></span>";
                 }
                 catch (Exception ex)
                 {
@@ -2111,11 +2107,11 @@ namespace SpireDemo01.Utils
                         {
                             booleanState = "false";
                         }
-                        result = $"<span><ix:nonNumeric contextRef=\"{curPriodType.ContentID}\" name=\"{tIdentifier}\" id=\"{tName}\" format=\"ixt:fixed-{booleanState}\">{keyValue}</ix:nonNumeric></span>";
+                        result = $"<span><ix:nonNumeric contextRef=\"{curPriodType.ContentID}\" name=\"{tIdentifier}\" id=\"{factId}\" format=\"ixt:fixed-{booleanState}\">{keyValue}</ix:nonNumeric></span>";
                     }
                     else
                     {
-                        result = $"<span><ix:nonNumeric contextRef=\"{curPriodType.ContentID}\" name=\"{tIdentifier}\" id=\"{tName}\">{keyValue}</ix:nonNumeric></span>";
+                        result = $"<span><ix:nonNumeric contextRef=\"{curPriodType.ContentID}\" name=\"{tIdentifier}\" id=\"{factId}\">{keyValue}</ix:nonNumeric></span>";
                     }
                 }
                 else
@@ -2127,19 +2123,19 @@ namespace SpireDemo01.Utils
                     }
                     if (tdText.Contains("-") && tdText.Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Trim() == "-")
                     {
-                        result = $"<span style='float:right;'><ix:nonFraction contextRef=\"{curPriodType.ContentID}\" unitRef=\"{tempUnit}\" name=\"{tIdentifier}\" id=\"{tName}\" scale='{scale}' decimals='INF' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>";
+                        result = $"<span style='float:right;'><ix:nonFraction contextRef=\"{curPriodType.ContentID}\" unitRef=\"{tempUnit}\" name=\"{tIdentifier}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>";
                     }
                     else if (tdText.Contains("(") && tdText.Contains(")"))
                     {
                         var temp = tdText.Replace("(", "").Replace(")", "").Trim();
-                        result = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.ContentID}\" unitRef=\"{tempUnit}\" name=\"{tIdentifier}\" id=\"{tName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{temp}</ix:nonFraction>)</span>";
+                        result = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.ContentID}\" unitRef=\"{tempUnit}\" name=\"{tIdentifier}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{temp}</ix:nonFraction>)</span>";
                     }
                     else if (tdText.Contains("-"))
                     {
                         try
                         {
                             string temp = tdText.Trim().Replace("-", "").Trim();
-                            result = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.ContentID}\" unitRef=\"{tempUnit}\" name=\"{tIdentifier}\" id=\"{tName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{temp}</ix:nonFraction>)</span>";
+                            result = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.ContentID}\" unitRef=\"{tempUnit}\" name=\"{tIdentifier}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{temp}</ix:nonFraction>)</span>";
                         }
                         catch (Exception ex)
                         {
@@ -2149,7 +2145,7 @@ namespace SpireDemo01.Utils
                     }
                     else
                     {
-                        result = $"<span><ix:nonFraction contextRef=\"{curPriodType.ContentID}\" unitRef=\"{tempUnit}\" name=\"{tIdentifier}\" id=\"{tName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Trim()}</ix:nonFraction></span>";
+                        result = $"<span><ix:nonFraction contextRef=\"{curPriodType.ContentID}\" unitRef=\"{tempUnit}\" name=\"{tIdentifier}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Trim()}</ix:nonFraction></span>";
                     }
 
                 }
@@ -2162,7 +2158,7 @@ namespace SpireDemo01.Utils
         private static string GetXBRLStrForPartner(TagEntity taxonomyInfo,string contentID , TypeEntity curType, string tdText,
             string info, int scale)
         {
-            var tName = "ird" + Guid.NewGuid().ToString();
+            var factId = "ird" + Guid.NewGuid().ToString();
             var itemType = taxonomyInfo.Type?.Split(":")[1];
             var tIdentifier = taxonomyInfo.Prefix + ":" + taxonomyInfo.Name;
             string result;
@@ -2176,7 +2172,7 @@ namespace SpireDemo01.Utils
                     {
                         resultValue = Convert.ToDateTime(resultValue).ToString("dd/MM/yyyy");
                     }
-                    result = $"<span><ix:nonNumeric contextRef=\"{contentID}\"  name=\"{tIdentifier}\" id=\"{tName}\" format=\"ixt:date-day-month-year\">{resultValue}</ix:nonNumeric></span>";
+                    result = $"<span><ix:nonNumeric contextRef=\"{contentID}\"  name=\"{tIdentifier}\" id=\"{factId}\" format=\"ixt:date-day-month-year\">{resultValue}</ix:nonNumeric></span>";
                 }
                 catch (Exception ex)
                 {
@@ -2188,9 +2184,9 @@ namespace SpireDemo01.Utils
                 if (taxonomyInfo.Type == "num:percentItemType") {
                     string result1 = tdText.Trim();
                     if(result1.Contains("-"))
-                    { result = $"<span>-<ix:nonFraction contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{tName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Replace("-", "").Trim()}</ix:nonFraction>%</span>"; }
+                    { result = $"<span>-<ix:nonFraction contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{factId}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Replace("-", "").Trim()}</ix:nonFraction>%</span>"; }
                     else
-                    { result = $"<span><ix:nonFraction contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{tName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Trim()}</ix:nonFraction>%</span>"; }
+                    { result = $"<span><ix:nonFraction contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{factId}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Trim()}</ix:nonFraction>%</span>"; }
                     
                 }
                 else if (info == "nonNumeric")
@@ -2207,30 +2203,30 @@ namespace SpireDemo01.Utils
                         {
                             booleanState = "false";
                         }
-                        result = $"<span><ix:nonNumeric contextRef=\"{contentID}\" name=\"{tIdentifier}\" id=\"{tName}\" format=\"ixt:fixed-{booleanState}\">{keyValue}</ix:nonNumeric></span>";
+                        result = $"<span><ix:nonNumeric contextRef=\"{contentID}\" name=\"{tIdentifier}\" id=\"{factId}\" format=\"ixt:fixed-{booleanState}\">{keyValue}</ix:nonNumeric></span>";
                     }
                     else
                     {
-                        result = $"<span><ix:nonNumeric contextRef=\"{contentID}\" name=\"{tIdentifier}\" id=\"{tName}\">{keyValue}</ix:nonNumeric></span>";
+                        result = $"<span><ix:nonNumeric contextRef=\"{contentID}\" name=\"{tIdentifier}\" id=\"{factId}\">{keyValue}</ix:nonNumeric></span>";
                     }
                 }
                 else
                 {
                     if (tdText.Contains("-") && tdText.Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Trim() == "-")
                     {
-                        result = $"<span style='float:right;'><ix:nonFraction contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{tName}\" scale='{scale}' decimals='INF' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>";
+                        result = $"<span style='float:right;'><ix:nonFraction contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>";
                     }
                     else if (tdText.Contains("(") && tdText.Contains(")"))
                     {
                         var temp = tdText.Replace("(", "").Replace(")", "").Trim();
-                        result = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{tName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{temp}</ix:nonFraction>)</span>";
+                        result = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{temp}</ix:nonFraction>)</span>";
                     }
                     else if (tdText.Contains("-"))
                     {
                         try
                         {
                             string temp = tdText.Trim().Replace("-", "").Trim();
-                            result = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{tName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{temp}</ix:nonFraction>)</span>";
+                            result = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{temp}</ix:nonFraction>)</span>";
                         }
                         catch (Exception ex)
                         {
@@ -2240,7 +2236,7 @@ namespace SpireDemo01.Utils
                     }
                     else
                     {
-                        result = $"<span><ix:nonFraction contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{tName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Trim()}</ix:nonFraction></span>";
+                        result = $"<span><ix:nonFraction contextRef=\"{contentID}\" unitRef=\"{curType.ContentID}\" name=\"{tIdentifier}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Trim()}</ix:nonFraction></span>";
                     }
 
                 }
