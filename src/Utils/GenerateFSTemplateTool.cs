@@ -15,23 +15,23 @@ namespace SpireDemo01.Utils
     {
         public static void ConvertToXHtml(string[] args, Dictionary<string, string> dic, string fileId, string tType, string tempName, string packageName, string resourcePath, string templateID)
         {
-            string destinationPath = args[1].Trim();
+            string workspaceDir = args[1].Trim();
             string base_path = args[1].Trim();
-            string filepath = args[3].Trim();
+            string outputDir = args[3].Trim();
             string username = args[4].Trim();
-            string tag_path = Path.Join(destinationPath, "fslist.data");
-            string tagStr = File.ReadAllText(tag_path);
-            List<TemplateRecordEntity> tempList = JsonConvert.DeserializeObject<List<TemplateRecordEntity>>(tagStr);
+            string fsListPath = Path.Join(workspaceDir, "fslist.data");
+            string fsListStr = File.ReadAllText(fsListPath);
+            List<TemplateRecordEntity> tempList = JsonConvert.DeserializeObject<List<TemplateRecordEntity>>(fsListStr);
             TemplateRecordEntity curTemp = tempList.Where(a => a.id == fileId).FirstOrDefault();
-            string jsonPath = Path.Join(destinationPath, "templates", fileId, tempName + ".json");//记录你的第一个文件
-            string excelPath = Path.Join(destinationPath, "templates", fileId, tempName + "_copy.xlsx"); //记录新创建的文件
-            string analysisPath = Path.Join(destinationPath, "templates", fileId, "analysis.json");
-            string duplicateTagPath = Path.Join(destinationPath, "templates", fileId, "duplicatetag.json");
-            string allTaxonomyValuePath = Path.Join(destinationPath, "templates", fileId, "allTaxonomyValue.json");
-            string workspace_path = Path.Join(destinationPath, "workspace.json");
-            string basicPath = Path.Join(destinationPath, "new_basic.json");
-            string manualTagFile = Path.Join(destinationPath, "manualTag.json");
-            string manualTagTempFile = Path.Join(destinationPath, "templates", fileId, "manualTag.json");
+            string jsonPath = Path.Join(workspaceDir, "templates", fileId, tempName + ".json");//记录你的第一个文件
+            string excelPath = Path.Join(workspaceDir, "templates", fileId, tempName + "_copy.xlsx"); //记录新创建的文件
+            string analysisPath = Path.Join(workspaceDir, "templates", fileId, "analysis.json");
+            string duplicateTagPath = Path.Join(workspaceDir, "templates", fileId, "duplicatetag.json");
+            string allTaxonomyValuePath = Path.Join(workspaceDir, "templates", fileId, "allTaxonomyValue.json");
+            string workspace_path = Path.Join(workspaceDir, "workspace.json");
+            string basicPath = Path.Join(workspaceDir, "new_basic.json");
+            string manualTagFile = Path.Join(workspaceDir, "manualTag.json");
+            string manualTagTempFile = Path.Join(workspaceDir, "templates", fileId, "manualTag.json");
             
             string workspaceStr = File.ReadAllText(workspace_path);
             WorkSpaceEntity ws_entity = JsonConvert.DeserializeObject<WorkSpaceEntity>(workspaceStr);
@@ -50,8 +50,8 @@ namespace SpireDemo01.Utils
                 }
             }
             var allTC_TaxonomyPath = Path.Join(resourcePath, @"resources/tc", "tc_taxonomy.json");
-            string base_url = Path.Join(destinationPath, "templates", fileId, "htmls");
-            string mandtoryfieldPath = Path.Join(destinationPath, "templates", fileId, "mandtoryfield.json");
+            string base_url = Path.Join(workspaceDir, "templates", fileId, "htmls");
+            string mandtoryfieldPath = Path.Join(workspaceDir, "templates", fileId, "mandtoryfield.json");
 
             List<string> doNotCalculationId = new List<string>()
             {
@@ -92,10 +92,10 @@ namespace SpireDemo01.Utils
             //获取当前的 taxonomy包
             var allTaxonomyStr = File.ReadAllText(allTaxonomyPath);
             string json = File.ReadAllText(analysisPath);
-            var allTaxonomyValue = JObject.Parse(allTaxonomyStr);
+            var allTaxonomy = JObject.Parse(allTaxonomyStr);
             var allTC_TaxonomyStr = File.ReadAllText(allTC_TaxonomyPath);
             var allTC_Taxonomy = JObject.Parse(allTC_TaxonomyStr);
-            string basePath = ((JValue)allTaxonomyValue["tc"]).ToString();
+            string taxonomyJsonStr = ((JValue)allTaxonomy["tc"]).ToString();
 
             int scale = 0;
             var dimensionList = allTaxonomyValue_list.Where(item => item.isdimension).ToList();
@@ -155,17 +155,17 @@ namespace SpireDemo01.Utils
                 taxonomyType = curTemp.taxonomyType;
                 if (curTemp.taxonomyType == "fs_full")
                 {
-                    basePath = ((JValue)allTaxonomyValue["fs_full"]).ToString();
+                    taxonomyJsonStr = ((JValue)allTaxonomy["fs_full"]).ToString();
                 }
                 else
                 {
-                    basePath = ((JValue)allTaxonomyValue["fs_smes"]).ToString();
+                    taxonomyJsonStr = ((JValue)allTaxonomy["fs_smes"]).ToString();
                 }
             }
             
-            string base_tc_path = ((JValue)allTC_Taxonomy["tc"]).ToString();
-            TaxonomyEntity original_taxonomyList = JsonConvert.DeserializeObject<TaxonomyEntity>(basePath);
-            TaxonomyEntity tc_taxonomyList = JsonConvert.DeserializeObject<TaxonomyEntity>(base_tc_path);//tc original taxonomy data
+            string tcTaxonomyJsonStr = ((JValue)allTC_Taxonomy["tc"]).ToString();
+            TaxonomyEntity original_taxonomyList = JsonConvert.DeserializeObject<TaxonomyEntity>(taxonomyJsonStr);
+            TaxonomyEntity tc_taxonomyList = JsonConvert.DeserializeObject<TaxonomyEntity>(tcTaxonomyJsonStr);//tc original taxonomy data
             List<AnalysisTaxonomy> analysisTaxonomy_list = JsonConvert.DeserializeObject<List<AnalysisTaxonomy>>(json);
 
             //set all manual tag
@@ -554,10 +554,10 @@ namespace SpireDemo01.Utils
                 Worksheet sheet = workbook.Worksheets[i];
                 if (sheet.Name == "Evaluation Warning")
                     continue;
-                string htmlPath9 = Path.Join(base_url, (i + 1) + ".html");
-                sheet.SaveToHtml(htmlPath9, converOptions);
+                string htmlPath = Path.Join(base_url, (i + 1) + ".html");
+                sheet.SaveToHtml(htmlPath, converOptions);
             }
-            string target_path = Path.Join(filepath, packageName);
+            string target_path = Path.Join(outputDir, packageName);
             DirectoryInfo dir = new DirectoryInfo(base_url);
 
 
@@ -991,10 +991,9 @@ namespace SpireDemo01.Utils
                                                     if (rowSpanAttribute != null)
                                                     {
                                                         RowspanEntity rs = new RowspanEntity();
-                                                        var rowspanValue = rowSpanAttribute.Value;
-                                                        var num = Convert.ToInt32(rowspanValue);
+                                                        var rowSpanCount = Convert.ToInt32(rowSpanAttribute.Value);
                                                         rs.StartRow = rownumber;
-                                                        rs.EndRow = rownumber + num - 1;
+                                                        rs.EndRow = rownumber + rowSpanCount - 1;
                                                         rowspan_list.Add(rs);
                                                     }
                                                     if (colSpanAttribute != null)
@@ -1058,7 +1057,7 @@ namespace SpireDemo01.Utils
                                                                 var tagname = taxonomyInfo.Prefix + ":" + taxonomyInfo.Name;
                                                                 var curPriodType = total_period_type_list.Where(a => a.PeriodType == taxonomyInfo.PeriodType).FirstOrDefault();
                                                                 var curContextRefId = curPriodType.ContentID;
-                                                                var curType1 = type_list.Where(a => a.Type == taxonomyInfo.Type).FirstOrDefault();
+                                                                var curUnitType = type_list.Where(a => a.Type == taxonomyInfo.Type).FirstOrDefault();
 
 
 
@@ -1084,8 +1083,7 @@ namespace SpireDemo01.Utils
                                                                 {
                                                                     try
                                                                     {
-                                                                        var dateString = tdText;
-                                                                        curXBRL = $"<span style='float:right;'><ix:nonNumeric contextRef=\"{curContextRefId}\"  name=\"{tagname}\" id=\"{domName}\" format=\"ixt:date-day-month-year\">{dateString}</ix:nonNumeric></span>";
+                                                                        curXBRL = $"<span style='float:right;'><ix:nonNumeric contextRef=\"{curContextRefId}\"  name=\"{tagname}\" id=\"{domName}\" format=\"ixt:date-day-month-year\">{tdText}</ix:nonNumeric></span>";
                                                                     }
                                                                     catch (Exception)
                                                                     {
@@ -1103,17 +1101,17 @@ namespace SpireDemo01.Utils
                                                                         var curTd = tdText.Replace("%", "").Trim();
                                                                         if (replaceStr.Contains("-"))
                                                                         {
-                                                                            curXBRL = $"<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Replace("-", "").Trim()}</ix:nonFraction>%</span>";
+                                                                            curXBRL = $"<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curUnitType.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Replace("-", "").Trim()}</ix:nonFraction>%</span>";
                                                                         }
                                                                         else if (curTd.Contains("(") && curTd.Contains(")"))
                                                                         {
 
                                                                             curTd = curTd.Replace("(", "").Replace(")", "").Trim();
-                                                                            curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{curTd}</ix:nonFraction>%)</span>";
+                                                                            curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curUnitType.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{curTd}</ix:nonFraction>%)</span>";
                                                                         }
                                                                         else
 
-                                                                            curXBRL = $"<span><ix:nonFraction contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Trim()}</ix:nonFraction>%</span>";
+                                                                            curXBRL = $"<span><ix:nonFraction contextRef=\"{curContextRefId}\" unitRef=\"{curUnitType.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='-2' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Replace("%", "").Trim()}</ix:nonFraction>%</span>";
                                                                     }
                                                                     else
                                                                     {
@@ -1122,16 +1120,16 @@ namespace SpireDemo01.Utils
                                                                             if (replaceStr.Contains("-"))
                                                                             {
                                                                                 replaceStr = replaceStr.Replace("-", "");
-                                                                                curXBRL = $"<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction></span>";
+                                                                                curXBRL = $"<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curUnitType.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction></span>";
                                                                             }
                                                                             else if (replaceStr.Contains("(") && replaceStr.Contains(")"))
                                                                             {
                                                                                 replaceStr = replaceStr.Replace("(", "").Replace(")", "").Trim();
-                                                                                curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction>)</span>";
+                                                                                curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curUnitType.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction>)</span>";
                                                                             }
                                                                             else
                                                                             {
-                                                                                curXBRL = $"<span><ix:nonFraction contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction></span>";
+                                                                                curXBRL = $"<span><ix:nonFraction contextRef=\"{curContextRefId}\" unitRef=\"{curUnitType.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='0' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction></span>";
                                                                             }
                                                                         }
                                                                         catch (Exception)
@@ -1175,19 +1173,19 @@ namespace SpireDemo01.Utils
                                                                         tdText = tdText.Replace(" ", "").Replace("\r\n", "").Replace("\r", "").Replace("\n", "");
                                                                         if (tdText.Contains("-") && tdText.Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Trim() == "-")
                                                                         {
-                                                                            curXBRL = $"<span style='float:right;'><ix:nonFraction contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='{scale}' decimals='INF' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>";
+                                                                            curXBRL = $"<span style='float:right;'><ix:nonFraction contextRef=\"{curContextRefId}\" unitRef=\"{curUnitType.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='{scale}' decimals='INF' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>";
                                                                         }
                                                                         else if (tdText.Contains("(") && tdText.Contains(")"))
                                                                         {
                                                                             var replaceStr = tdText.Replace("(", "").Replace(")", "").Trim();
-                                                                            curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction>)</span>";
+                                                                            curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curUnitType.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction>)</span>";
                                                                         }
                                                                         else if (tdText.Contains("-"))
                                                                         {
                                                                             try
                                                                             {
                                                                                 var replaceStr = tdText.Trim().Replace("-", "").Trim();
-                                                                                curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction>)</span>";
+                                                                                curXBRL = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curContextRefId}\" unitRef=\"{curUnitType.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{replaceStr}</ix:nonFraction>)</span>";
                                                                             }
                                                                             catch (Exception)
                                                                             {
@@ -1197,7 +1195,7 @@ namespace SpireDemo01.Utils
                                                                         }
                                                                         else
                                                                         {
-                                                                            curXBRL = $"<span><ix:nonFraction contextRef=\"{curContextRefId}\" unitRef=\"{curType1.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Trim()}</ix:nonFraction></span>";
+                                                                            curXBRL = $"<span><ix:nonFraction contextRef=\"{curContextRefId}\" unitRef=\"{curUnitType.ContentID}\" name=\"{tagname}\" id=\"{domName}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Trim()}</ix:nonFraction></span>";
                                                                         }
                                                                     }
 
@@ -1394,7 +1392,7 @@ namespace SpireDemo01.Utils
                 return xbrlStr;
             }
             string domName = "ird" + Guid.NewGuid().ToString();
-            var curType1 = taxonomyInfo.Type?.Split(":")[1];
+            var curTypeName = taxonomyInfo.Type?.Split(":")[1];
             var tagname = taxonomyInfo.Prefix + ":" + taxonomyInfo.Name;
             if (taxonomyInfo.Type == "xbrli:dateItemType")
             {
@@ -1417,7 +1415,7 @@ namespace SpireDemo01.Utils
             {
                 if (info == "nonNumeric")
                 {
-                    var enumValue = CommonUtil.GetEnumValue(curType1, tdText.Trim());
+                    var enumValue = CommonUtil.GetEnumValue(curTypeName, tdText.Trim());
                     xbrlStr = $"<span><ix:nonNumeric contextRef=\"{curPriodType.ContentID}\" name=\"{tagname}\" id=\"{domName}\">{enumValue}</ix:nonNumeric></span>";
                 }
                 else if (tdText.Contains("-") && tdText.Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Trim() == "-")
