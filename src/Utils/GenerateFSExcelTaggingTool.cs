@@ -672,29 +672,29 @@ namespace SpireDemo01.Utils
                             {
                                 var taggedInfoList = new List<TagDataInfo>();
                                 var compareValueDic = new Dictionary<string, string>();
-                                int compareType = 0;
+                                int nodeIndex = 0;
                                 var compareIndex = 0;
 
-                                foreach (var lastNode in nodes)
+                                foreach (var curNode in nodes)
                                 {
                                     
-                                    if (compareType == compareIndex)
+                                    if (nodeIndex == compareIndex)
                                     {
-                                        if (lastNode.HasAttributes)
+                                        if (curNode.HasAttributes)
                                         {
-                                            foreach (var attrItem in lastNode.Attributes)
+                                            foreach (var attrItem in curNode.Attributes)
                                             {
                                                 if (attrItem.Name == "data-id")
                                                 {
                                                     var nestedTagGroupID = "";
                                                     var dataXID = "";
-                                                    if (lastNode.Attributes["data-x-id"] != null)
+                                                    if (curNode.Attributes["data-x-id"] != null)
                                                     {
-                                                        dataXID = lastNode.Attributes["data-x-id"].Value;
+                                                        dataXID = curNode.Attributes["data-x-id"].Value;
                                                     }
-                                                    if (lastNode.Attributes["nested-group-id"] != null)
+                                                    if (curNode.Attributes["nested-group-id"] != null)
                                                     {
-                                                        nestedTagGroupID = lastNode.Attributes["nested-group-id"].Value;
+                                                        nestedTagGroupID = curNode.Attributes["nested-group-id"].Value;
                                                         var nestTextData = allTaxonomyValue.Where(a => a.ukey == attrItem.Value && a.fkey== nestedTagGroupID && string.IsNullOrEmpty(a.nestedType)).FirstOrDefault();
                                                         if (nestTextData != null)
                                                         {
@@ -708,7 +708,7 @@ namespace SpireDemo01.Utils
                                                         if (taggedInfo.hNode.ParentNode != null && taggedInfo.hNode.ParentNode.Name != "td")
                                                         {
                                                             //当前所处行
-                                                            var curParentHtml = getParentHtml(lastNode);
+                                                            var curParentHtml = getParentHtml(curNode);
                                                             var curCount = getMatchCount(curParentHtml.OuterHtml, attrItem.Value);
                                                             compareIndex = compareIndex + curCount;
                                                             var curPlace = "";
@@ -855,7 +855,7 @@ namespace SpireDemo01.Utils
                                                     else
                                                     {
                                                         //本行元素格式化
-                                                        var curParentHtml = getParentHtml(lastNode);
+                                                        var curParentHtml = getParentHtml(curNode);
                                                         var curCount = getMatchCount(curParentHtml.OuterHtml, attrItem.Value);
                                                         compareIndex = compareIndex + curCount;
                                                         var curPlace = "";
@@ -972,15 +972,15 @@ namespace SpireDemo01.Utils
 
 
                                                     }
-                                                    if (lastNode != null && lastNode.ParentNode != null)
+                                                    if (curNode != null && curNode.ParentNode != null)
                                                     {
-                                                        foreach (HtmlAttribute parent_att_item in lastNode.ParentNode.Attributes)
+                                                        foreach (HtmlAttribute parent_att_item in curNode.ParentNode.Attributes)
                                                         {
                                                             if (parent_att_item.Name == "nested-group-id")
                                                             {
-                                                                if (lastNode.ParentNode.Attributes["nested-group-id"].Value == nestedTagGroupID)
+                                                                if (curNode.ParentNode.Attributes["nested-group-id"].Value == nestedTagGroupID)
                                                                 {
-                                                                    lastNode.Attributes["nested-group-id"].Remove();
+                                                                    curNode.Attributes["nested-group-id"].Remove();
                                                                     break;
                                                                 }
                                                             }
@@ -997,7 +997,7 @@ namespace SpireDemo01.Utils
 
 
 
-                                    compareType = compareType + 1;
+                                    nodeIndex = nodeIndex + 1;
                                 }
 
                                 var taggedInfoNestList = new List<TagDataInfo>();
@@ -1094,19 +1094,19 @@ namespace SpireDemo01.Utils
                                 var compareValueDic = new Dictionary<string, string>();
                                 var compareIndex = 0;
                                 var ukeyList = new List<string>();
-                                foreach (var lastNode in nodes)
+                                foreach (var curNode in nodes)
                                 {
-                                    if (lastNode.HasAttributes)
+                                    if (curNode.HasAttributes)
                                     {
-                                        foreach (var attrItem in lastNode.Attributes)
+                                        foreach (var attrItem in curNode.Attributes)
                                         {
                                             if (attrItem.Name == "data-id")
                                             {
                                                 var nestedTagGroupID = "";
                                                 var isInnerTag = false;
-                                                if (lastNode.Attributes["nested-group-id"] != null)
+                                                if (curNode.Attributes["nested-group-id"] != null)
                                                 {
-                                                    nestedTagGroupID = lastNode.Attributes["nested-group-id"].Value;
+                                                    nestedTagGroupID = curNode.Attributes["nested-group-id"].Value;
                                                     var nestTextData = allTaxonomyValue.Where(a => a.fkey == item && a.ukey == attrItem.Value && a.nestedType=="inner").FirstOrDefault();
                                                     if (nestTextData != null)
                                                     {
@@ -1123,7 +1123,7 @@ namespace SpireDemo01.Utils
                                                     if (node_taggedInfo.hNode.ParentNode != null && node_taggedInfo.hNode.ParentNode.Name != "td")
                                                     {
 
-                                                        var curParentHtml = getParentHtml(lastNode);
+                                                        var curParentHtml = getParentHtml(curNode);
                                                         var curPlace = "";
                                                         if (curParentHtml.Name == "p" || curParentHtml.Name == "div")
                                                         {
@@ -1236,7 +1236,7 @@ namespace SpireDemo01.Utils
                                                 else
                                                 {
                                                     //当前所处行
-                                                    var curParentHtml = getParentHtml(lastNode);
+                                                    var curParentHtml = getParentHtml(curNode);
                                                     hTMLTxt = hTMLTxt + curParentHtml.InnerHtml;
                                                     var curPlace = "";
                                                     var displayCss = "display: block;";
@@ -1592,8 +1592,8 @@ namespace SpireDemo01.Utils
                         {
                             continue;
                         }
-                        var m = allTaxonomyValue.Where(a => a.ukey == item.key && !string.IsNullOrEmpty(a.fkey) && a.nestedType != "inner").FirstOrDefault();
-                        if (m != null)
+                        var nestedRecord = allTaxonomyValue.Where(a => a.ukey == item.key && !string.IsNullOrEmpty(a.fkey) && a.nestedType != "inner").FirstOrDefault();
+                        if (nestedRecord != null)
                         {
                             if (nestedHtmlList.ContainsKey(item.fkey))
                             {
@@ -1602,8 +1602,8 @@ namespace SpireDemo01.Utils
                         }
                         var addSpan = true;
 
-                        var m_1 = allTaxonomyValue.Where(a => a.fkey == item.key).FirstOrDefault();
-                        if (m_1 != null)
+                        var childRecord = allTaxonomyValue.Where(a => a.fkey == item.key).FirstOrDefault();
+                        if (childRecord != null)
                         {
                             addSpan = false;
                         }
@@ -1636,22 +1636,22 @@ namespace SpireDemo01.Utils
                     }
 
                     //3.找到拥有nested的内联tag节点
-                    foreach (var fkey in m_allTaxonomyValue)
+                    foreach (var taxonomyValue in m_allTaxonomyValue)
                     {
-                        if (!nestedHtmlList.ContainsKey(fkey.fkey))
+                        if (!nestedHtmlList.ContainsKey(taxonomyValue.fkey))
                         {
                             continue;
                         }
-                        if (fkey.nestedType == "inner")
+                        if (taxonomyValue.nestedType == "inner")
                         {
                             continue;
                         }
-                        var node = nestedHtmlList[fkey.fkey];
+                        var node = nestedHtmlList[taxonomyValue.fkey];
                         if (node == null)
                         {
                             continue;
                         }
-                        buildIXbrlInfoNTag(node, fkey, taxonomyList, unitList, dic, curScale, periodInfoList, editList, true, "nested-group-id", originalValues, fkey.fkey);
+                        buildIXbrlInfoNTag(node, taxonomyValue, taxonomyList, unitList, dic, curScale, periodInfoList, editList, true, "nested-group-id", originalValues, taxonomyValue.fkey);
                     }
 
                     var data_Nodes = document.DocumentNode.SelectNodes("//*[@data-id]");
@@ -1731,8 +1731,7 @@ namespace SpireDemo01.Utils
                     {
                         bodyNodes = bodyNodes.Replace(img_Item, img_Item.Replace(">", "/>") ?? "");
                     }
-                    var bodyNodes_2 = bodyNodes.Replace("&nbsp;", " ");
-                    var bodyContent = bodyNodes_2.Replace("<br style='clear:both;page-break-before:always'>", "<br style='clear:both;page-break-before:always' />").Replace("<br>", "<br />").Replace("&#xa0;", "<br />").Replace("border-bottom-width:1", "border-bottom-width:1px").Replace("border-right-width:1", "border-right-width:1px").Replace("border-top-width:1", "border-top-width:1px").Replace("border-left-width:1", "border-left-width:1px").Replace("border-bottom-width:2", "border-bottom-width:2px").Replace("border-right-width:2", "border-right-width:2px").Replace("border-top-width:2", "border-top-width:2px").Replace("border-left-width:2", "border-left-width:2px").Replace("<br style=\"clear:both;page-break-before:always\">", "<br />").Replace("class=\"\"", "");
+                    var bodyContent = bodyNodes.Replace("&nbsp;", " ").Replace("<br style='clear:both;page-break-before:always'>", "<br style='clear:both;page-break-before:always' />").Replace("<br>", "<br />").Replace("&#xa0;", "<br />").Replace("border-bottom-width:1", "border-bottom-width:1px").Replace("border-right-width:1", "border-right-width:1px").Replace("border-top-width:1", "border-top-width:1px").Replace("border-left-width:1", "border-left-width:1px").Replace("border-bottom-width:2", "border-bottom-width:2px").Replace("border-right-width:2", "border-right-width:2px").Replace("border-top-width:2", "border-top-width:2px").Replace("border-left-width:2", "border-left-width:2px").Replace("<br style=\"clear:both;page-break-before:always\">", "<br />").Replace("class=\"\"", "");
                     //替换节点大小写
                     bodyContent = bodyContent.Replace("nonnumeric", "nonNumeric").Replace("nonfraction", "nonFraction").Replace("contextref", "contextRef").Replace("unitref", "unitRef");
                     bodyContent = replaceTraceId(bodyContent);
@@ -1751,8 +1750,7 @@ namespace SpireDemo01.Utils
                     rolloverBasic.irdnumber = basicinfo.tc_IRDFileNumber;
                     rolloverBasic.isFsExcel = "1";
                     rolloverBasic.fsTaxonomyType = re?.taxonomy;
-                    var tempfiletype = rolloverBasic;
-                    var json_tempFileType = JsonConvert.SerializeObject(tempfiletype);
+                    var json_tempFileType = JsonConvert.SerializeObject(rolloverBasic);
 
                     //设置
                     sw.WriteLine("<div id='defaultZeroSet' class='defaultZeroSet' style='display:none'>");
@@ -1826,10 +1824,10 @@ namespace SpireDemo01.Utils
             {
                 return false;
             }
-            var curPlace = dtos.Where(a => a.ukey == dataid).FirstOrDefault();
-            if (curPlace != null)
+            var taxonomyValue = dtos.Where(a => a.ukey == dataid).FirstOrDefault();
+            if (taxonomyValue != null)
             {
-                var cellActVal = HttpUtility.UrlDecode(curPlace.cellvalue);
+                var cellActVal = HttpUtility.UrlDecode(taxonomyValue.cellvalue);
                 if (cellActVal.Contains(curValue))
                 {
                     return true;
@@ -1847,11 +1845,11 @@ namespace SpireDemo01.Utils
 
             var reverse = false;
             var hiddenId = "ird" + Guid.NewGuid();
-            var innerHtml = tempNode.ParentNode;
+            var parentNode = tempNode.ParentNode;
 
-            if (innerHtml.HasAttributes)
+            if (parentNode.HasAttributes)
             {
-                foreach (var innerItem in innerHtml.Attributes)
+                foreach (var innerItem in parentNode.Attributes)
                 {
                     if (innerItem.Name == "class")
                     {
@@ -1929,10 +1927,10 @@ namespace SpireDemo01.Utils
 
                 var htmlValue = HtmlText;
                 var cusValue = originalValues.Where(a => a.key == ukey).FirstOrDefault();
-                var email_Value = HtmlText;
+                var originalText = HtmlText;
                 if (cusValue != null)
                 {
-                    email_Value = cusValue.originalValue;
+                    originalText = cusValue.originalValue;
                 }
                 var type = taxonomyInfo.Type?.Split(":")[1];
 
@@ -2042,11 +2040,11 @@ namespace SpireDemo01.Utils
 
             var reverse = false;
             var hiddenId = "ird" + Guid.NewGuid();
-            var innerHtml = tempNode.ParentNode;
+            var parentNode = tempNode.ParentNode;
 
-            if (innerHtml.HasAttributes)
+            if (parentNode.HasAttributes)
             {
-                foreach (var innerItem in innerHtml.Attributes)
+                foreach (var innerItem in parentNode.Attributes)
                 {
                     if (innerItem.Name == "class")
                     {
@@ -2119,10 +2117,10 @@ namespace SpireDemo01.Utils
 
                 var htmlValue = HtmlText;
                 var cusValue = originalValues.Where(a => a.key == ukey).FirstOrDefault();
-                var email_Value = HtmlText;
+                var originalText = HtmlText;
                 if (cusValue != null)
                 {
-                    email_Value = cusValue.originalValue;
+                    originalText = cusValue.originalValue;
                 }
                 var type = taxonomyInfo.Type?.Split(":")[1];
 
@@ -2220,13 +2218,13 @@ namespace SpireDemo01.Utils
                 else if (action == "nonNumeric")
                 {
                     var contentName = taxonomyInfo.Prefix + ":" + taxonomyInfo.Name;
-                    var x = CommonUtil.GetEnumValue(type, email_Value.Trim());
-                    x = x.Replace("<font", "<span").Replace("</font>", "</span>");
+                    var enumValue = CommonUtil.GetEnumValue(type, originalText.Trim());
+                    enumValue = enumValue.Replace("<font", "<span").Replace("</font>", "</span>");
                     if (type == "booleanItemType")
                     {
 
                         var curValue = "";
-                        if (email_Value == "Yes")
+                        if (originalText == "Yes")
                         {
                             curValue = "true";
                         }
@@ -2253,7 +2251,7 @@ namespace SpireDemo01.Utils
                     {
                         if (taxonomyInfo.Type == "xbrli:monetaryItemType" || taxonomyInfo.Type == "xbrli:decimalItemType" || taxonomyInfo.Type == "num:areaItemType" || taxonomyInfo.Type == "xbrli:pureItemType" || taxonomyInfo.Type == "num:perShareItemType" || taxonomyInfo.Type == "xbrli:sharesItemType")
                         {
-                            if (email_Value.Contains("-") && email_Value.Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Trim() == "-")
+                            if (originalText.Contains("-") && originalText.Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Trim() == "-")
                             {
                                 if (reverse)
                                 {
@@ -2265,7 +2263,7 @@ namespace SpireDemo01.Utils
                                 }
 
                             }
-                            else if (email_Value.Contains("(") && email_Value.Contains(")"))
+                            else if (originalText.Contains("(") && originalText.Contains(")"))
                             {
                                 if (HtmlText.Contains("ix:nonfraction"))
                                 {
@@ -2309,7 +2307,7 @@ namespace SpireDemo01.Utils
                                     }
                                 }
                             }
-                            else if (email_Value.Contains("-"))
+                            else if (originalText.Contains("-"))
                             {
                                 try
                                 {
@@ -2422,7 +2420,7 @@ namespace SpireDemo01.Utils
                         }
                         else if (taxonomyInfo.Type == "num:percentItemType")
                         {
-                            var c = email_Value.Trim();
+                            var c = originalText.Trim();
                             if (reverse)
                             {
                                 if (c.Contains("-"))
@@ -2595,11 +2593,11 @@ namespace SpireDemo01.Utils
 
             var reverse = false;
             var hiddenId = "ird" + Guid.NewGuid();
-            var innerHtml = tempNode.ParentNode;
+            var parentNode = tempNode.ParentNode;
 
-            if (innerHtml.HasAttributes)
+            if (parentNode.HasAttributes)
             {
-                foreach (var innerItem in innerHtml.Attributes)
+                foreach (var innerItem in parentNode.Attributes)
                 {
                     if (innerItem.Name == "class")
                     {
@@ -2797,9 +2795,9 @@ namespace SpireDemo01.Utils
                 {
                     var contentName = taxonomyInfo.Prefix + ":" + taxonomyInfo.Name;
 
-                    var x = CommonUtil.GetEnumValue(type,htmlValue.Trim());
+                    var enumValue = CommonUtil.GetEnumValue(type,htmlValue.Trim());
 
-                    x = x.Replace("<font", "<span").Replace("</font>", "</span>");
+                    enumValue = enumValue.Replace("<font", "<span").Replace("</font>", "</span>");
 
                     if (type == "booleanItemType")
                     {
@@ -2813,20 +2811,20 @@ namespace SpireDemo01.Utils
                             curValue = "false";
                         }
                         if (needSpan)
-                            tempNode.InnerHtml = $"{curFormatStr}<span><ix:nonNumeric contextRef=\"{curPriodID}\" name=\"{contentName}\" format=\"ixt:fixed-{curValue}\" id=\"{hiddenId}\">{x}</ix:nonNumeric></span>{curEndFormatStr}";
+                            tempNode.InnerHtml = $"{curFormatStr}<span><ix:nonNumeric contextRef=\"{curPriodID}\" name=\"{contentName}\" format=\"ixt:fixed-{curValue}\" id=\"{hiddenId}\">{enumValue}</ix:nonNumeric></span>{curEndFormatStr}";
                         else
-                            tempNode.InnerHtml = $"{curFormatStr}<ix:nonNumeric contextRef=\"{curPriodID}\" name=\"{contentName}\" format=\"ixt:fixed-{curValue}\" id=\"{hiddenId}\">{x}</ix:nonNumeric>{curEndFormatStr}";
+                            tempNode.InnerHtml = $"{curFormatStr}<ix:nonNumeric contextRef=\"{curPriodID}\" name=\"{contentName}\" format=\"ixt:fixed-{curValue}\" id=\"{hiddenId}\">{enumValue}</ix:nonNumeric>{curEndFormatStr}";
                     }
                     else if (type == "durationItemType")
                     {
-                        tempNode.InnerHtml = x ?? "";
+                        tempNode.InnerHtml = enumValue ?? "";
                     }
                     else
                     {
                         if (needSpan)
-                            tempNode.InnerHtml = $"{curFormatStr}<span><ix:nonNumeric contextRef=\"{curPriodID}\" name=\"{contentName}\" id=\"{hiddenId}\">{x}</ix:nonNumeric></span>{curEndFormatStr}";
+                            tempNode.InnerHtml = $"{curFormatStr}<span><ix:nonNumeric contextRef=\"{curPriodID}\" name=\"{contentName}\" id=\"{hiddenId}\">{enumValue}</ix:nonNumeric></span>{curEndFormatStr}";
                         else
-                            tempNode.InnerHtml = $"{curFormatStr}<ix:nonNumeric contextRef=\"{curPriodID}\" name=\"{contentName}\" id=\"{hiddenId}\">{x}</ix:nonNumeric>{curEndFormatStr}";
+                            tempNode.InnerHtml = $"{curFormatStr}<ix:nonNumeric contextRef=\"{curPriodID}\" name=\"{contentName}\" id=\"{hiddenId}\">{enumValue}</ix:nonNumeric>{curEndFormatStr}";
                     }
 
 
@@ -3041,9 +3039,9 @@ namespace SpireDemo01.Utils
             else if (info == "nonNumeric")
             {
 
-                var x = CommonUtil.GetEnumValue(type, tdText.Trim());
+                var enumValue = CommonUtil.GetEnumValue(type, tdText.Trim());
 
-                return $"<span><ix:nonNumeric contextRef=\"{curPriodType.contentID}\" name=\"{name}\" id=\"{contentId}\">{x}</ix:nonNumeric></span>";
+                return $"<span><ix:nonNumeric contextRef=\"{curPriodType.contentID}\" name=\"{name}\" id=\"{contentId}\">{enumValue}</ix:nonNumeric></span>";
             }
             else if (tdText.Contains("-") && tdText.Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Trim() == "-")
             {
@@ -3122,8 +3120,7 @@ namespace SpireDemo01.Utils
             {
                 string pattern = @"data-trace-id=""[a-fA-F0-9]{8}-[a-fA-F0-9]{4}-[a-fA-F0-9]{4}-[a-fA-F0-9]{4}-[a-fA-F0-9]{12}""";
                 string replacement = "";
-                string resultStr = Regex.Replace(originalData, pattern, replacement);
-                return resultStr;
+                return Regex.Replace(originalData, pattern, replacement);
             }
             catch(Exception e)
             {
