@@ -52,8 +52,8 @@ public static class GenerateFSTaggingTool
             string curWorkspaceContentFinalised = System.IO.File.ReadAllText(finalisedJsonStr);
             string curWorkspaceContentTagged = System.IO.File.ReadAllText(taggedJsonStr);
             string curWorkspaceContenteditTagged = System.IO.File.ReadAllText(editTaggedJsonStr);
-            JsonSerializerSettings settingHasType = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.None, MaxDepth = 128 };
-            List<FsTagJsonEntity> curTagList = JsonConvert.DeserializeObject<List<FsTagJsonEntity>>(curWorkspaceContentFinalised, settingHasType);
+            JsonSerializerSettings settings = new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.None, MaxDepth = 128 };
+            List<FsTagJsonEntity> curTagList = JsonConvert.DeserializeObject<List<FsTagJsonEntity>>(curWorkspaceContentFinalised, settings);
             BasicInfoNewEntity allBasicEntity = JsonConvert.DeserializeObject<BasicInfoNewEntity>(curWorkspaceContentBasic);
             List<EditTagAttributeEntity> editTagEntity = JsonConvert.DeserializeObject<List<EditTagAttributeEntity>>(curWorkspaceContenteditTagged);
             var curWorkspaceContentAllTaxonomyStr = File.ReadAllText(allTaxonomyStr);
@@ -66,9 +66,9 @@ public static class GenerateFSTaggingTool
 
             string newPackageName = packageName;
             //根据taxonomyType来取对应的taxonomy
-            string curfullTaxonomyFilePath = System.IO.File.ReadAllText(fullTaxonomyFilePath);
-            var fullTaxonomyObject = JObject.Parse(curfullTaxonomyFilePath);
-            string allTaxonomyListStr = ((JToken)fullTaxonomyObject["tc"]).ToString();
+            string fullTaxonomyJson = System.IO.File.ReadAllText(fullTaxonomyFilePath);
+            var fullTaxonomyObject = JObject.Parse(fullTaxonomyJson);
+            string allTaxonomyListStr = fullTaxonomyObject["tc"].ToString();
             string curTaxonomyType = "tc";
             int curScale = 0;
             if(entity != null)
@@ -77,11 +77,11 @@ public static class GenerateFSTaggingTool
                 curTaxonomyType = entity.taxonomyType;
                 if(entity.taxonomyType == "fs_full")
                 {
-                    allTaxonomyListStr = ((JToken)fullTaxonomyObject["fs_full"]).ToString();
+                    allTaxonomyListStr = fullTaxonomyObject["fs_full"].ToString();
                 }
                 else
                 {
-                    allTaxonomyListStr = ((JToken)fullTaxonomyObject["fs_smes"]).ToString();
+                    allTaxonomyListStr = fullTaxonomyObject["fs_smes"].ToString();
                 }
             }
             var allTaxonomyList = JsonConvert.DeserializeObject<TaxonomyEntity>(allTaxonomyListStr);
@@ -521,8 +521,8 @@ public static class GenerateFSTaggingTool
                     //resource end
                     writer.WriteLine("</ix:header></div>");
                     var curFirstBody = finalHtmlDoc.DocumentNode.SelectSingleNode("//body");
-                    var sectionArr = finalHtmlDoc.DocumentNode.SelectSingleNode("//div[@class='Section0']");
-                    var data = sectionArr.ParentNode;
+                    var section0Node = finalHtmlDoc.DocumentNode.SelectSingleNode("//div[@class='Section0']");
+                    var sectionParent = section0Node.ParentNode;
                     var imgArr = finalHtmlDoc.DocumentNode.SelectNodes("//img");
                     var oleLink = finalHtmlDoc.DocumentNode.SelectNodes("//*[@id='OLE_LINK1']");
 
@@ -1353,14 +1353,14 @@ public static class GenerateFSTaggingTool
                         foreach (var dataID in repeatValue)
                         {
                             var repeatDataNode = finalHtmlDoc.DocumentNode.SelectNodes("//*[@nested-group-id='" + dataID + "']");
-                            bool flag = true;
+                            bool firstFlag = true;
                             if(repeatDataNode != null)
                             {
                                 foreach (var node in repeatDataNode)
                                 {
-                                    if(flag)
+                                    if(firstFlag)
                                     {
-                                        flag = false;
+                                        firstFlag = false;
                                     }
                                     else
                                     {
@@ -1476,11 +1476,11 @@ public static class GenerateFSTaggingTool
                             var curClassO = item.Attributes["class"];
                             if(item.HasAttributes)
                             {
-                                foreach (var curHtml in item.Attributes)
+                                foreach (var attr in item.Attributes)
                                 {
-                                    if(curHtml.Name == "data-id")
+                                    if(attr.Name == "data-id")
                                     {
-                                        curHtml.Remove();
+                                        attr.Remove();
                                         break;
                                     }
                                 }
@@ -1495,11 +1495,11 @@ public static class GenerateFSTaggingTool
                             var curClassO = item.Attributes["class"];
                             if(item.HasAttributes)
                             {
-                                foreach (var curHtml in item.Attributes)
+                                foreach (var attr in item.Attributes)
                                 {
-                                    if(curHtml.Name == "nested-group-id")
+                                    if(attr.Name == "nested-group-id")
                                     {
-                                        curHtml.Remove();
+                                        attr.Remove();
                                         break;
                                     }
                                 }
@@ -1519,7 +1519,7 @@ public static class GenerateFSTaggingTool
                     }
                     var finalHtmlStr = "";
 
-                    foreach (var bodyChildNode in data.ChildNodes)
+                    foreach (var bodyChildNode in sectionParent.ChildNodes)
                     {
                         if (bodyChildNode.Name == "div")
                         {
@@ -1571,10 +1571,10 @@ public static class GenerateFSTaggingTool
                     {
                         var curTypeStr = item.type?.Split(":")[1];
                         var curTypeStrValue = dic[curTypeStr];
-                        var curType = periodInfoList.Where(a => a.period == item.periodtype && a.axisMember == item.axisMemberInfo).FirstOrDefault();
+                        var curPeriod = periodInfoList.Where(a => a.period == item.periodtype && a.axisMember == item.axisMemberInfo).FirstOrDefault();
 
                         var curUtilType = unitList.Where(a => a.currency == item.currency && a.taxonomyType != "num:perShareItemType").FirstOrDefault();
-                        var curXBRLStr = GetXBRLStr(curTag, curType, curUtilType, "0", curTypeStrValue, curScale);
+                        var curXBRLStr = GetXBRLStr(curTag, curPeriod, curUtilType, "0", curTypeStrValue, curScale);
                         writer.WriteLine("<div>" + curXBRLStr + "</div>");
                     }
                 }
@@ -1785,8 +1785,8 @@ public static class GenerateFSTaggingTool
 
             //xbrl tag prefix:name
             var curXBRLValue = curTagObject.Prefix + ":" + curTagObject.Name;
-            var firstIndex = !string.IsNullOrEmpty(firstTag) ? firstTag : "";
-            var lastIndex = !string.IsNullOrEmpty(firstTag) ? lastTag : "";
+            var openWrapTag = !string.IsNullOrEmpty(firstTag) ? firstTag : "";
+            var closeWrapTag = !string.IsNullOrEmpty(firstTag) ? lastTag : "";
             if (curTypeStrValue == "nonNumeric")
             {
                 var curNonNumeric = curTagObject.Prefix + ":" + curTagObject.Name;
@@ -1794,7 +1794,7 @@ public static class GenerateFSTaggingTool
                 {
                     curInnerHtml = curInnerHtml.TrimEnd();
                 }
-                tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" id=\"{curContent}\">{curInnerHtml}</ix:nonNumeric></span>{lastIndex}";
+                tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" id=\"{curContent}\">{curInnerHtml}</ix:nonNumeric></span>{closeWrapTag}";
 
             }
         }
@@ -1958,8 +1958,8 @@ public static class GenerateFSTaggingTool
 
             //xbrl tag prefix:name
             var curXBRLValue = curTagObject.Prefix + ":" + curTagObject.Name;
-            var firstIndex = !string.IsNullOrEmpty(firstTag) ? firstTag : "";
-            var lastIndex = !string.IsNullOrEmpty(firstTag) ? lastTag : "";
+            var openWrapTag = !string.IsNullOrEmpty(firstTag) ? firstTag : "";
+            var closeWrapTag = !string.IsNullOrEmpty(firstTag) ? lastTag : "";
             if (curTagObject.Type == "xbrli:dateItemType")
             {
                 try
@@ -1969,28 +1969,28 @@ public static class GenerateFSTaggingTool
                         var curDateFormat = curEditTagUtilValue.dateFormat?.Trim();
                         if(curDateFormat == "mmmm dd, yyyy")
                         {
-                            tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-monthname-day-year-en\">{curInnerHtml}</ix:nonNumeric></span>{lastIndex}";
+                            tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-monthname-day-year-en\">{curInnerHtml}</ix:nonNumeric></span>{closeWrapTag}";
                         }
                         else if(curDateFormat == "dd-mm-(yy)yy" || curDateFormat == "dd/mm/(yy)yy" || curDateFormat == "dd.mm.yyyy")
                         {
-                            tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-month-year\">{curInnerHtml}</ix:nonNumeric></span>{lastIndex}";
+                            tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-month-year\">{curInnerHtml}</ix:nonNumeric></span>{closeWrapTag}";
                         }
                         else if(curDateFormat == "dd mmm yyyy" || curDateFormat == "dd mmmm yyyy" || curDateFormat == "dd mmmm, yyyy" || curDateFormat == "dd th mmmm yyyy")
                         {
-                            tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-monthname-year-en\">{curInnerHtml}</ix:nonNumeric></span>{lastIndex}";
+                            tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-monthname-year-en\">{curInnerHtml}</ix:nonNumeric></span>{closeWrapTag}";
                         }
                         else if(curDateFormat == "(yy)yy-mm-dd" || curDateFormat == "(yy)yy/mm/dd" || curDateFormat == "yyyy年mm月dd日")
                         {
-                            tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerHtml}</ix:nonNumeric></span>{lastIndex}";
+                            tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerHtml}</ix:nonNumeric></span>{closeWrapTag}";
                         }
                         else
                         {
-                            tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerHtml}</ix:nonNumeric></span>{lastIndex}";
+                            tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerHtml}</ix:nonNumeric></span>{closeWrapTag}";
                         }
                     }
                     else
                     {
-                        tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerHtml}</ix:nonNumeric></span>{lastIndex}";
+                        tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerHtml}</ix:nonNumeric></span>{closeWrapTag}";
                     }
 
                 }
@@ -2016,7 +2016,7 @@ public static class GenerateFSTaggingTool
                     {
                         curFormat = "false";
                     }
-                    tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" format=\"ixt:fixed-{curFormat}\" id=\"{curContent}\">{curInnerHtml}</ix:nonNumeric></span>{lastIndex}";
+                    tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" format=\"ixt:fixed-{curFormat}\" id=\"{curContent}\">{curInnerHtml}</ix:nonNumeric></span>{closeWrapTag}";
                 }
                 else if (curTypeStr == "durationItemType")
                 {
@@ -2024,7 +2024,7 @@ public static class GenerateFSTaggingTool
                 }
                 else
                 {
-                    tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" id=\"{curContent}\">{curInnerHtml}</ix:nonNumeric></span>{lastIndex}";
+                    tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" id=\"{curContent}\">{curInnerHtml}</ix:nonNumeric></span>{closeWrapTag}";
                 }
             }
             else
@@ -2038,11 +2038,11 @@ public static class GenerateFSTaggingTool
                         {
                             if(curReverse)
                             {
-                                tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>{lastIndex}";
+                                tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>{closeWrapTag}";
                             }
                             else
                             {
-                                tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>{lastIndex}";
+                                tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>{closeWrapTag}";
                             }
 
                         }
@@ -2058,22 +2058,22 @@ public static class GenerateFSTaggingTool
                                     curV = curChildP.InnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
                                     if (curReverse)
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<p>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<p>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{closeWrapTag}";
                                     }
                                     else
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<p>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<p>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{closeWrapTag}";
                                     }
                                 }
                                 else
                                 {
                                     if (curReverse)
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
                                     }
                                     else
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
 
                                     }
 
@@ -2086,11 +2086,11 @@ public static class GenerateFSTaggingTool
                                 curV = curInnerHtml.Replace("(", "").Replace(")", "").Trim();
                                 if (curReverse)
                                 {
-                                    tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
                                 }
                                 else
                                 {
-                                    tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
 
                                 }
                             }
@@ -2109,12 +2109,12 @@ public static class GenerateFSTaggingTool
                                         curV = curChildP.InnerHtml.Replace("-<ix", "<ix").Trim();
                                         if(curReverse)
                                         {
-                                            tempNode.InnerHtml = $"{firstIndex}<p>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{lastIndex}";
+                                            tempNode.InnerHtml = $"{openWrapTag}<p>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{closeWrapTag}";
 
                                         }
                                         else
                                         {
-                                            tempNode.InnerHtml = $"{firstIndex}<p>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{lastIndex}";
+                                            tempNode.InnerHtml = $"{openWrapTag}<p>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{closeWrapTag}";
 
                                         }
                                     }
@@ -2122,12 +2122,12 @@ public static class GenerateFSTaggingTool
                                     {
                                         if(curReverse)
                                         {
-                                            tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                            tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                         }
                                         else
                                         {
-                                            tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                            tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                         }
                                     }
@@ -2137,12 +2137,12 @@ public static class GenerateFSTaggingTool
                                     curV = curInnerHtml.Trim().Replace("-", "").Trim();
                                     if(curReverse)
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                     }
                                     else
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                     }
 
@@ -2175,12 +2175,12 @@ public static class GenerateFSTaggingTool
                                         leftStr = "<p style='text-align:center;'>";
                                     }
                                     curV = curV.Replace("<p style='text-align:right;'>", "").Replace("<p style='text-align:left;'>", "").Replace("<p style='text-align:center;'>", "").Replace("</p>", "");
-                                    tempNode.InnerHtml = $"{firstIndex}{leftStr}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span></p>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}{leftStr}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span></p>{closeWrapTag}";
 
                                 }
                                 else
                                 {
-                                    tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                 }
                             }
@@ -2202,11 +2202,11 @@ public static class GenerateFSTaggingTool
                                         leftStr = "<p style='text-align:center;'>";
                                     }
                                     curV = curV.Replace("<p style='text-align:right;'>", "").Replace("<p style='text-align:left;'>", "").Replace("<p style='text-align:center;'>", "").Replace("</p>", "");
-                                    tempNode.InnerHtml = $"{firstIndex}{leftStr}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span></p>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}{leftStr}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span></p>{closeWrapTag}";
                                 }
                                 else
                                 {
-                                    tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                 }
                             }
@@ -2227,19 +2227,19 @@ public static class GenerateFSTaggingTool
                                     if (curChildP != null && tempNode.ChildNodes.Count == 1)
                                     {
                                         curV = curChildP.InnerHtml.Replace("-<ix", "<ix").Trim();
-                                        tempNode.InnerHtml = $"{firstIndex}<p>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<p>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{closeWrapTag}";
 
                                     }
                                     else
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                     }
                                 }
                                 else
                                 {
                                     curV = curV.Replace("-", "").Trim();
-                                    tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                 }
 
@@ -2253,19 +2253,19 @@ public static class GenerateFSTaggingTool
                                     if (curChildP != null && tempNode.ChildNodes.Count == 1)
                                     {
                                         curV = curChildP.InnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
-                                        tempNode.InnerHtml = $"{firstIndex}<p>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<p>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{closeWrapTag}";
 
                                     }
                                     else
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
 
                                     }
                                 }
                                 else
                                 {
                                     curV = curInnerHtml.Replace("(", "").Replace(")", "").Trim();
-                                    tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
 
                                 }
 
@@ -2278,18 +2278,18 @@ public static class GenerateFSTaggingTool
                                     if (curChildP != null && tempNode.ChildNodes.Count == 1)
                                     {
                                         curInnerHtml = curChildP.InnerHtml;
-                                        tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerHtml}</ix:nonFraction></span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerHtml}</ix:nonFraction></span>{closeWrapTag}";
 
                                     }
                                     else
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerHtml}</ix:nonFraction></span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerHtml}</ix:nonFraction></span>{closeWrapTag}";
 
                                     }
                                 }
                                 else
                                 {
-                                    tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                 }
                             }
@@ -2305,19 +2305,19 @@ public static class GenerateFSTaggingTool
                                     if (curChildP != null && tempNode.ChildNodes.Count == 1)
                                     {
                                         curV = curChildP.InnerHtml.Replace("-<ix", "<ix").Trim();
-                                        tempNode.InnerHtml = $"{firstIndex}<p>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<p>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{closeWrapTag}";
 
                                     }
                                     else
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                     }
                                 }
                                 else
                                 {
                                     curV = curInnerHtml.Replace("-", "").Trim();
-                                    tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                 }
                             }
@@ -2330,19 +2330,19 @@ public static class GenerateFSTaggingTool
                                     if (curChildP != null && tempNode.ChildNodes.Count == 1)
                                     {
                                         curV = curChildP.InnerHtml.Replace("(<ix", "<ix").Replace("nonfraction>)", "nonfraction>").Trim();
-                                        tempNode.InnerHtml = $"{firstIndex}<p>(<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<p>(<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</p>{closeWrapTag}";
 
                                     }
                                     else
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
 
                                     }
                                 }
                                 else
                                 {
                                     curV = curInnerHtml.Replace("(", "").Replace(")", "").Trim();
-                                    tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
 
                                 }
                             }
@@ -2354,18 +2354,18 @@ public static class GenerateFSTaggingTool
                                     if (curChildP != null && tempNode.ChildNodes.Count == 1)
                                     {
                                         curV = curChildP.InnerHtml;
-                                        tempNode.InnerHtml = $"{firstIndex}<p><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<p><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></p>{closeWrapTag}";
 
                                     }
                                     else
                                     {
-                                        tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerHtml}</ix:nonFraction></span>{lastIndex}";
+                                        tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerHtml}</ix:nonFraction></span>{closeWrapTag}";
 
                                     }
                                 }
                                 else
                                 {
-                                    tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
+                                    tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
 
                                 }
                             }
@@ -2376,12 +2376,12 @@ public static class GenerateFSTaggingTool
                     {
                         if(curReverse)
                         {
-                            tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerHtml.Trim()}</ix:nonFraction></span>{lastIndex}";
+                            tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerHtml.Trim()}</ix:nonFraction></span>{closeWrapTag}";
 
                         }
                         else
                         {
-                            tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerHtml.Trim()}</ix:nonFraction></span>{lastIndex}";
+                            tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerHtml.Trim()}</ix:nonFraction></span>{closeWrapTag}";
 
                         }
 
@@ -2528,8 +2528,8 @@ public static class GenerateFSTaggingTool
 
             //xbrl tag prefix:name
             var curXBRLValue = curTagObject.Prefix + ":" + curTagObject.Name;
-            var firstIndex = !string.IsNullOrEmpty(firstTag) ? firstTag : "";
-            var lastIndex = !string.IsNullOrEmpty(firstTag) ? lastTag : "";
+            var openWrapTag = !string.IsNullOrEmpty(firstTag) ? firstTag : "";
+            var closeWrapTag = !string.IsNullOrEmpty(firstTag) ? lastTag : "";
             if (curTagObject.Type == "xbrli:dateItemType")
             {
                 try
@@ -2539,37 +2539,37 @@ public static class GenerateFSTaggingTool
                         var curDateFormat = curEditTagUtilValue.dateFormat?.Trim();
                         if(curDateFormat == "mmmm dd, yyyy")
                         {
-                            if(needSpan)tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-monthname-day-year-en\">{curInnerValue}</ix:nonNumeric></span>{lastIndex}";
-                            else tempNode.InnerHtml = $"{firstIndex}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-monthname-day-year-en\">{curInnerValue}</ix:nonNumeric>{lastIndex}";
+                            if(needSpan)tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-monthname-day-year-en\">{curInnerValue}</ix:nonNumeric></span>{closeWrapTag}";
+                            else tempNode.InnerHtml = $"{openWrapTag}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-monthname-day-year-en\">{curInnerValue}</ix:nonNumeric>{closeWrapTag}";
                         }
                         else if(curDateFormat == "dd-mm-(yy)yy" || curDateFormat == "dd/mm/(yy)yy" || curDateFormat == "dd.mm.yyyy")
                         {
-                            if(needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-month-year\">{curInnerValue}</ix:nonNumeric></span>{lastIndex}";
-                            else tempNode.InnerHtml = $"{firstIndex}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-month-year\">{curInnerValue}</ix:nonNumeric>{lastIndex}";
+                            if(needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-month-year\">{curInnerValue}</ix:nonNumeric></span>{closeWrapTag}";
+                            else tempNode.InnerHtml = $"{openWrapTag}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-month-year\">{curInnerValue}</ix:nonNumeric>{closeWrapTag}";
 
                         }
                         else if(curDateFormat == "dd mmm yyyy" || curDateFormat == "dd mmmm yyyy" || curDateFormat == "dd mmmm, yyyy" || curDateFormat == "dd th mmmm yyyy")
                         {
-                            if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-monthname-year-en\">{curInnerValue}</ix:nonNumeric></span>{lastIndex}";
-                            else tempNode.InnerHtml = $"{firstIndex}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-monthname-year-en\">{curInnerValue}</ix:nonNumeric>{lastIndex}";
+                            if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-monthname-year-en\">{curInnerValue}</ix:nonNumeric></span>{closeWrapTag}";
+                            else tempNode.InnerHtml = $"{openWrapTag}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-day-monthname-year-en\">{curInnerValue}</ix:nonNumeric>{closeWrapTag}";
                         }
                         else if(curDateFormat == "(yy)yy-mm-dd" || curDateFormat == "(yy)yy/mm/dd" || curDateFormat == "yyyy年mm月dd日")
                         {
-                            if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric></span>{lastIndex}";
-                            else tempNode.InnerHtml = $"{firstIndex}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric>{lastIndex}";
+                            if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric></span>{closeWrapTag}";
+                            else tempNode.InnerHtml = $"{openWrapTag}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric>{closeWrapTag}";
 
                         }
                         else
                         {
-                            if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric></span>{lastIndex}";
-                            else tempNode.InnerHtml = $"{firstIndex}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric>{lastIndex}";
+                            if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric></span>{closeWrapTag}";
+                            else tempNode.InnerHtml = $"{openWrapTag}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric>{closeWrapTag}";
 
                         }
                     }
                     else
                     {
-                        if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric></span>{lastIndex}";
-                        else tempNode.InnerHtml = $"{firstIndex}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric>{lastIndex}";
+                        if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric></span>{closeWrapTag}";
+                        else tempNode.InnerHtml = $"{openWrapTag}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" format=\"ixt:date-year-month-day\">{curInnerValue}</ix:nonNumeric>{closeWrapTag}";
 
                     }
                 }
@@ -2595,8 +2595,8 @@ public static class GenerateFSTaggingTool
                     {
                         curFormat = "false";
                     }
-                    if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" format=\"ixt:fixed-{curFormat}\" id=\"{curContent}\">{curNonNumericValue}</ix:nonNumeric></span>{lastIndex}";
-                    else tempNode.InnerHtml = $"{firstIndex}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" format=\"ixt:fixed-{curFormat}\" id=\"{curContent}\">{curNonNumericValue}</ix:nonNumeric>{lastIndex}";
+                    if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" format=\"ixt:fixed-{curFormat}\" id=\"{curContent}\">{curNonNumericValue}</ix:nonNumeric></span>{closeWrapTag}";
+                    else tempNode.InnerHtml = $"{openWrapTag}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" format=\"ixt:fixed-{curFormat}\" id=\"{curContent}\">{curNonNumericValue}</ix:nonNumeric>{closeWrapTag}";
                 }
                 else if (curTypeStr == "durationItemType")
                 {
@@ -2604,8 +2604,8 @@ public static class GenerateFSTaggingTool
                 }
                 else
                 {
-                    if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" id=\"{curContent}\">{curNonNumericValue}</ix:nonNumeric></span>{lastIndex}";
-                    else tempNode.InnerHtml = $"{firstIndex}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" id=\"{curContent}\">{curNonNumericValue}</ix:nonNumeric>{lastIndex}";
+                    if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" id=\"{curContent}\">{curNonNumericValue}</ix:nonNumeric></span>{closeWrapTag}";
+                    else tempNode.InnerHtml = $"{openWrapTag}<ix:nonNumeric contextRef=\"{curPeriodInfoStrValue}\" name=\"{curNonNumeric}\" id=\"{curContent}\">{curNonNumericValue}</ix:nonNumeric>{closeWrapTag}";
                 }
             }
             else
@@ -2619,13 +2619,13 @@ public static class GenerateFSTaggingTool
                         {
                             if(curReverse)
                             {
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction>{closeWrapTag}";
                             }
                             else
                             {
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:fixed-zero\">-</ix:nonFraction>{closeWrapTag}";
                             }
 
                         }
@@ -2634,13 +2634,13 @@ public static class GenerateFSTaggingTool
                             var curV = curInnerValue.Replace("(", "").Replace(")", "").Trim();
                             if (curReverse)
                             {
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                             }
                             else
                             {
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                             }
                         }
                         else if (curInnerValue.Contains("-"))
@@ -2650,13 +2650,13 @@ public static class GenerateFSTaggingTool
                                 var curV = curInnerValue.Trim().Replace("-", "").Trim();
                                 if (curReverse)
                                 {
-                                    if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
-                                    else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                    if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
+                                    else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                                 }
                                 else
                                 {
-                                    if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
-                                    else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                    if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
+                                    else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                                 }
                             }
                             catch (Exception ex)
@@ -2669,13 +2669,13 @@ public static class GenerateFSTaggingTool
                             var curV = curInnerValue.Trim();
                             if (curReverse)
                             {
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" sign=\"-\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                             }
                             else
                             {
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                             }
                         }
 
@@ -2688,19 +2688,19 @@ public static class GenerateFSTaggingTool
                             if (curV.Contains("-"))
                             {
                                 curV = curV.Replace("-", "").Trim();
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                             }
                             else if (curV.Contains("(") && curV.Contains(")"))
                             {
                                 curV = curV.Replace("(", "").Replace(")", "").Trim();
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                             }
                             else
                             {
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
 
                             }
                         }
@@ -2709,19 +2709,19 @@ public static class GenerateFSTaggingTool
                             if (curV.Contains("-"))
                             {
                                 curV = curV.Replace("-", "").Trim();
-                                if (needSpan)  tempNode.InnerHtml = $"{firstIndex}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                if (needSpan)  tempNode.InnerHtml = $"{openWrapTag}<span>-<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                             }
                             else if (curV.Contains("(") && curV.Contains(")"))
                             {
                                 curV = curV.Replace("(", "").Replace(")", "").Trim();
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>)</span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                             }
                             else
                             {
-                                if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{lastIndex}";
-                                else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{lastIndex}";
+                                if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction></span>{closeWrapTag}";
+                                else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='-2' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curV}</ix:nonFraction>{closeWrapTag}";
                             }
                         }
 
@@ -2730,14 +2730,14 @@ public static class GenerateFSTaggingTool
                     {
                         if (curReverse)
                         {
-                            if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerValue.Trim()}</ix:nonFraction></span>{lastIndex}";
-                            else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerValue.Trim()}</ix:nonFraction>{lastIndex}";
+                            if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerValue.Trim()}</ix:nonFraction></span>{closeWrapTag}";
+                            else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction sign=\"-\" contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerValue.Trim()}</ix:nonFraction>{closeWrapTag}";
 
                         }
                         else
                         {
-                            if (needSpan) tempNode.InnerHtml = $"{firstIndex}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerValue.Trim()}</ix:nonFraction></span>{lastIndex}";
-                            else tempNode.InnerHtml = $"{firstIndex}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerValue.Trim()}</ix:nonFraction>{lastIndex}";
+                            if (needSpan) tempNode.InnerHtml = $"{openWrapTag}<span><ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerValue.Trim()}</ix:nonFraction></span>{closeWrapTag}";
+                            else tempNode.InnerHtml = $"{openWrapTag}<ix:nonFraction contextRef=\"{curPeriodInfoStrValue}\" unitRef=\"{curUnitObjectStrValue}\" name=\"{curXBRLValue}\" id=\"{curContent}\" scale='{curScale}' decimals='{dfNum}' format=\"ixt:num-dot-decimal\">{curInnerValue.Trim()}</ix:nonFraction>{closeWrapTag}";
 
                         }
 
@@ -2779,7 +2779,7 @@ public static class GenerateFSTaggingTool
         }
         else
         {
-            var contextContentNode = "ird" + Guid.NewGuid().ToString();
+            var factId = "ird" + Guid.NewGuid().ToString();
             var curTypeStr = taxonomyInfo.Type?.Split(":")[1];
 
             var curXBRLValue = taxonomyInfo.Prefix + ":" + taxonomyInfo.Name;
@@ -2793,7 +2793,7 @@ public static class GenerateFSTaggingTool
                     {
                         strDate = Convert.ToDateTime(strDate).ToString("dd/MM/yyyy");
                     }
-                    xhtmpInfo = $"<span style='float:right;'><ix:nonNumeric contextRef=\"{curPriodType.contentID}\"  name=\"{curXBRLValue}\" id=\"{contextContentNode}\" format=\"ixt:date-day-month-year\">{strDate}</ix:nonNumeric></span>";
+                    xhtmpInfo = $"<span style='float:right;'><ix:nonNumeric contextRef=\"{curPriodType.contentID}\"  name=\"{curXBRLValue}\" id=\"{factId}\" format=\"ixt:date-day-month-year\">{strDate}</ix:nonNumeric></span>";
 
                 }
                 catch (Exception ex)
@@ -2806,25 +2806,25 @@ public static class GenerateFSTaggingTool
                 if (info == "nonNumeric")
                 {
                     var curNonNumericValue = CommonUtil.GetEnumValue(curTypeStr, tdText.Trim());
-                    xhtmpInfo = $"<span><ix:nonNumeric contextRef=\"{curPriodType.contentID}\" name=\"{curXBRLValue}\" id=\"{contextContentNode}\">{curNonNumericValue}</ix:nonNumeric></span>";
+                    xhtmpInfo = $"<span><ix:nonNumeric contextRef=\"{curPriodType.contentID}\" name=\"{curXBRLValue}\" id=\"{factId}\">{curNonNumericValue}</ix:nonNumeric></span>";
                 }
                 else
                 {
                     if (tdText.Contains("-") && tdText.Replace("\r\n", "").Replace("\r", "").Replace("\n", "").Trim() == "-")
                     {
-                        xhtmpInfo = $"<span style='float:right;'><ix:nonFraction contextRef=\"{curPriodType.contentID}\" unitRef=\"{curType.unitID}\" name=\"{curXBRLValue}\" id=\"{contextContentNode}\" scale='{scale}' decimals='INF' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>";
+                        xhtmpInfo = $"<span style='float:right;'><ix:nonFraction contextRef=\"{curPriodType.contentID}\" unitRef=\"{curType.unitID}\" name=\"{curXBRLValue}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:fixed-zero\">-</ix:nonFraction></span>";
                     }
                     else if (tdText.Contains("(") && tdText.Contains(")"))
                     {
                         string tempText= tdText.Replace("(", "").Replace(")", "").Trim();
-                        xhtmpInfo = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.contentID}\" unitRef=\"{curType.unitID}\" name=\"{curXBRLValue}\" id=\"{contextContentNode}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{tempText}</ix:nonFraction>)</span>";
+                        xhtmpInfo = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.contentID}\" unitRef=\"{curType.unitID}\" name=\"{curXBRLValue}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{tempText}</ix:nonFraction>)</span>";
                     }
                     else if (tdText.Contains("-"))
                     {
                         try
                         {
-                            string strDate = tdText.Trim().Replace("-", "").Trim();
-                            xhtmpInfo = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.contentID}\" unitRef=\"{curType.unitID}\" name=\"{curXBRLValue}\" id=\"{contextContentNode}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{strDate}</ix:nonFraction>)</span>";
+                            string valueText = tdText.Trim().Replace("-", "").Trim();
+                            xhtmpInfo = $"<span>(<ix:nonFraction sign=\"-\" contextRef=\"{curPriodType.contentID}\" unitRef=\"{curType.unitID}\" name=\"{curXBRLValue}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{valueText}</ix:nonFraction>)</span>";
                         }
                         catch (Exception ex)
                         {
@@ -2833,7 +2833,7 @@ public static class GenerateFSTaggingTool
                     }
                     else
                     {
-                        xhtmpInfo = $"<span><ix:nonFraction contextRef=\"{curPriodType.contentID}\" unitRef=\"{curType.unitID}\" name=\"{curXBRLValue}\" id=\"{contextContentNode}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Trim()}</ix:nonFraction></span>";
+                        xhtmpInfo = $"<span><ix:nonFraction contextRef=\"{curPriodType.contentID}\" unitRef=\"{curType.unitID}\" name=\"{curXBRLValue}\" id=\"{factId}\" scale='{scale}' decimals='INF' format=\"ixt:num-dot-decimal\">{tdText.Trim()}</ix:nonFraction></span>";
                     }
                 }
             }
